@@ -618,6 +618,7 @@ namespace GarriVel.AlienLights
             Sleep,
             Awake,
             ErrorReading,
+            Unknown,
         }
 
         private enum DeviceStatus : byte

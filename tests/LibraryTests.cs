@@ -1,0 +1,129 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using GarriVel.AlienLights;
+using GarriVel.AlienLights.Data;
+using GarriVel.Utilities;
+using Xunit;
+
+namespace AlienLights.Tests
+{
+    /// <summary>
+    /// The shared library (001): LED groups, their packets, the EEPROM and the named events.
+    /// </summary>
+    public class LibraryTests
+    {
+        private static ThemeDataset.ActionRow Action(ThemeDataset theme, string type, string motion, Color color1, Color color2)
+        {
+            ThemeDataset.ActionRow row = theme.Action.NewActionRow();
+            row.Zone_Id = 5;
+            row.Type = type;
+            row.Motion = motion;
+            row.Color1 = color1.ToArgb();
+            row.Color2 = color2.ToArgb();
+            theme.Action.Rows.Add(row);
+            return row;
+        }
+
+        /// <summary>
+        /// Builds the LEDs from the theme's Led rows and groups two of them, as the Controller does.
+        /// </summary>
+        private static LedsGroup GroupOfLeds1And9(ThemeDataset theme)
+        {
+            foreach (int id in new[] { 1, 9, 12 })
+                theme.Led.Rows.Add(id, id.ToString("00"));
+            LedsArray leds = new LedsArray();
+            leds.LoadLedInfo(theme.Led);
+            LedsGroupList groups = new LedsGroupList(leds);
+            groups.Add(new LedsGroup("zone"));
+            groups.AddLedToGroup(leds["01"], "zone");
+            groups.AddLedToGroup(leds["09"], "zone");
+            return groups["zone"];
+        }
+
+        [Fact]
+        public void GroupPacketBytesFollowTheActions()
+        {
+            ThemeDataset theme = new ThemeDataset();
+            LedsGroup group = GroupOfLeds1And9(theme);
+            group.SetActions(new[] {
+                Action(theme, "Morph", "Fast", Color.FromArgb(0xF0, 0x10, 0x20), Color.FromArgb(0x30, 0x40, 0xA0)),
+                Action(theme, "Pulse", "Slow", Color.Red, Color.Black),
+                Action(theme, "SetColor", "NoMotion", Color.FromArgb(0, 0, 0xFF), Color.Black) }, true);
+
+            var commands = new GroupPacket(group).GroupActionsInfoCommands;
+
+            Assert.Equal(4, commands.Count);
+            Assert.Equal("00-01-85-00-01-01-F1-23-4A", BitConverter.ToString((byte[])commands[0]));
+            Assert.Equal("00-02-05-00-01-01-F0-00-00", BitConverter.ToString((byte[])commands[1]));
+            Assert.Equal("00-03-05-00-01-01-00-F0-00", BitConverter.ToString((byte[])commands[2]));
+            Assert.Equal("00-04-00-00-00-00-00-00-00", BitConverter.ToString((byte[])commands[3]));
+        }
+
+        [Fact]
+        public void GroupPacketRefusesAGroupWithoutLedsOrActions()
+        {
+            LedsGroup empty = new LedsGroup("empty");
+            Assert.Throws<GroupPacketException>(() => new GroupPacket(empty));
+
+            ThemeDataset theme = new ThemeDataset();
+            LedsGroup noActions = GroupOfLeds1And9(theme);
+            Assert.Throws<GroupPacketException>(() => new GroupPacket(noActions));
+        }
+
+        [Fact]
+        public void AddLedToGroupMovesTheLedAndDropsTheEmptiedGroup()
+        {
+            LedsArray leds = new LedsArray { new Led("01", 1), new Led("02", 2) };
+            LedsGroupList groups = new LedsGroupList(leds);
+            groups.Add(new LedsGroup("A"));
+            groups.Add(new LedsGroup("B"));
+            groups.AddLedToGroup(leds["01"], "A");
+            groups.AddLedToGroup(leds["02"], "A");
+
+            groups.AddLedToGroup(leds["01"], "B");
+            Assert.Same(leds["02"], groups["A"].Leds[0]);
+            Assert.Single(groups["A"].Leds);
+            Assert.Equal("B", leds["01"].GroupName);
+
+            groups.AddLedToGroup(leds["02"], "B");
+            Assert.Null(groups["A"]);
+            Assert.Equal(2, groups["B"].Leds.Count);
+        }
+
+        [Fact]
+        public void EEpromWriteAfterResetIsReadBack()
+        {
+            LEDcontrol control = new LEDcontrol();
+            byte[] first = new byte[12], second = new byte[12], read = new byte[12];
+            for (int i = 0; i < 12; i++)
+            {
+                first[i] = 0xEE;
+                second[i] = (byte)(i + 1);
+            }
+
+            Assert.True(control.SendReset());
+            Assert.True(control.EEpromWrite(1, 0, first.Length, first));
+            // A reset rewinds the write counter, so the second scheme replaces the first.
+            Assert.True(control.SendReset());
+            Assert.True(control.EEpromWrite(1, 0, second.Length, second));
+            Assert.True(control.EEpromWriteFinished());
+
+            Assert.True(control.EEpromRead(1, 1, (uint)read.Length, read));
+            Assert.Equal(BitConverter.ToString(second, 0, 12), BitConverter.ToString(read));
+        }
+
+        [Fact]
+        public void NamedEventSetInAnotherProcessIsSeenOnce()
+        {
+            string name = "TEST_EVENT_" + Process.GetCurrentProcess().Id;
+            NamedEvent waited = new NamedEvent(name, false, true);
+            IntPtr[] handles = { new NamedEvent("TEST_OTHER", false, true).EventHnd, waited.EventHnd };
+
+            TestHelpers.Run("AlienLights.Tests.exe", "set " + name);
+
+            Assert.Equal(1u, NamedEvent.WaitForMultipleObjects(handles, 5000, false));
+            Assert.Equal(NamedEvent.WAIT_TIMEOUT, NamedEvent.WaitForMultipleObjects(handles, 50, false));
+        }
+    }
+}
