@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using GarriVel.AlienLights.Localization;
 using GarriVel.AlienLights.Properties;
 
 namespace GarriVel.AlienLights

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Windows.Forms;
-using GarriVel.LightLib;
 
 namespace GarriVel.AlienLights
 {
@@ -13,7 +12,7 @@ namespace GarriVel.AlienLights
         /// <summary>
         /// Full path of the controller program, expected beside this assembly.
         /// </summary>
-        private static string _ControllerFullName = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\AlienwareAlienFXController.exe";
+        private static string _ControllerFullName = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\AlienLightsController.exe";
 
         public static WorkingMode DefaultWorkingMode
         {

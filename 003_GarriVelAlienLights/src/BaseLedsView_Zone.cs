@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
-using GarriVel.AlienLights.Zones;
 
 namespace GarriVel.AlienLights
 {
