@@ -12,7 +12,7 @@ namespace GarriVel.AlienLights
         /// <summary>
         /// Full path of the controller program, expected beside this assembly.
         /// </summary>
-        private static string _ControllerFullName = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\AlienLightsController.exe";
+        private static string _ControllerFullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "AlienLightsController.exe");
 
         public static WorkingMode DefaultWorkingMode
         {

@@ -165,15 +165,15 @@ namespace GarriVel.AlienLights
 		protected virtual void AcceptButtonClick()
 		{
 			if (_CloseProcessed) return;
-			this.DialogResult = DialogResult.OK;
 			_CloseProcessed = true;
+			this.DialogResult = DialogResult.OK;
 			Close();
 		}
 		protected virtual void CancelButtonClick()
 		{
 			if (_CloseProcessed) return;
-			this.DialogResult = DialogResult.Cancel;
 			_CloseProcessed = true;
+			this.DialogResult = DialogResult.Cancel;
 			Close();
 		}
 		protected override void CloseButtonClick()

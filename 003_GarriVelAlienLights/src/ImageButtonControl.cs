@@ -286,8 +286,9 @@ namespace GarriVel.AlienLights
 
       protected override void OnPaint(PaintEventArgs e)
       {        
-         // Lets the part of the parent's background image under the button show through. It
-         // assumes a parent is set.
+         // Lets the part of the parent's background image under the button show through. A
+         // button taken out of its parent (which can still get a paint) draws nothing.
+         if (this.Parent == null) return;
          if (this.Parent.BackgroundImage != null)
          {
 		      Bitmap bmp      = new Bitmap(this.ClientRectangle.Width, this.ClientRectangle.Height);

@@ -106,6 +106,7 @@ namespace GarriVel.AlienLights
          // Copies the part of the parent's background that lies under this button, so the button
          // looks transparent. This relies on the parent image being drawn unscaled at the parent's
          // origin.
+         if (this.Parent == null) return;
          if (this.Parent.BackgroundImage != null)
          {
 		      Bitmap bmp      = new Bitmap(this.ClientRectangle.Width, this.ClientRectangle.Height);

@@ -88,6 +88,7 @@ namespace GarriVel.AlienLights
 		/// </summary>
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e) 
 		{ 
+			if(Parent == null) return;
 			if(Parent.BackgroundImage != null)
 			{
 				Bitmap bmp = new Bitmap(this.ClientRectangle.Width , this.ClientRectangle.Height  );

@@ -1506,13 +1506,13 @@ namespace GarriVel.AlienLights
         /// <summary>
         /// Returns the file name without its folder and extension. For example,
         /// "C:\Themes\Blue.ath" has its last '\' at 9 and its last '.' at 14, so Substring(10, 4)
-        /// gives "Blue". The name must contain a '.' after its last backslash; otherwise the length
+        /// gives "Blue". The name must contain a '.' after its last backslash or slash; otherwise the length
         /// is negative and Substring throws.
         /// </summary>
         private string GetNameFromFilename(string filename)
         {
             // Get the theme filename from the theme path
-            int lastBackSlashindex = filename.LastIndexOf('\\');
+            int lastBackSlashindex = filename.LastIndexOfAny(new char[] { '\\', '/' });
             int lastPointindex = filename.LastIndexOf('.');
 
             // Get the theme name from the theme filename
@@ -1989,9 +1989,9 @@ namespace GarriVel.AlienLights
         private void SetAsActiveTheme()
         {
             bool canContinue = true;
-            // Unsaved changes are saved first, so the registry never points at an outdated file.
-            // If the save fails or is cancelled, nothing is applied.
-            if (themeManager.IsModified)
+            // Unsaved changes and a theme never saved are saved first, so the registry never points
+            // at an outdated or missing file. If the save fails or is cancelled, nothing is applied.
+            if (themeManager.IsModified || themeManager.ThemeFileName == "")
                 canContinue = SaveTheme();
 
             if (!canContinue)
@@ -2073,6 +2073,7 @@ namespace GarriVel.AlienLights
                 try
                 {
                     SetCurrentThemeAsActive();
+                    SendEvent_ActiveThemeNotification();
                     isCorrect = true;
                 }
                 catch (System.Exception e)

@@ -250,16 +250,16 @@ namespace GarriVel.AlienLights
                         break;
 
                     case MsgBoxButtons.RetryCancel:
-                        this.DialogResult = DialogResult.Retry;
                         // The close is marked as handled before Close so the base form keeps this
                         // result rather than its own.
                         _CloseProcessed = true;
+                        this.DialogResult = DialogResult.Retry;
                         Close();
                         break;
                     
                     case MsgBoxButtons.YesNo:
-                        this.DialogResult = DialogResult.Yes;
                         _CloseProcessed = true;
+                        this.DialogResult = DialogResult.Yes;
                         Close();
                         break;
                 }
@@ -276,8 +276,8 @@ namespace GarriVel.AlienLights
                                                 
                     // Yes/No answers No from the cancel button instead of Cancel.
                     case MsgBoxButtons.YesNo:
-                        this.DialogResult = DialogResult.No;
                         _CloseProcessed = true;
+                        this.DialogResult = DialogResult.No;
                         Close();
                         break;
                 }

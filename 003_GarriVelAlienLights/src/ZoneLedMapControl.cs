@@ -222,7 +222,7 @@ namespace GarriVel.AlienLights
                 {
                     Assembly asm = Assembly.LoadFrom(fileName);
                     string resourceName = "";
-                    if (_ThemeManager.Empty == false)                                                 
+                    if (_ThemeManager.Empty == true)                                                  
                         resourceName = "CyberelAlienFXResources." + ApplicationSettings.Model;
                     else
                         resourceName = "CyberelAlienFXResources." + _ThemeManager.ThemeModel;
