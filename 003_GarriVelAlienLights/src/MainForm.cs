@@ -2029,7 +2029,7 @@ namespace GarriVel.AlienLights
 
             try
             {
-                string subKeyName = @"Cyberel\Cyberel AlienFX\ActiveTheme\";
+                string subKeyName = @"Cyberel\Cyberel AlienFX\ActiveTheme";
                 RegistryKey appKey = Registry.CurrentUser.OpenSubKey(@"Software\" + subKeyName, true);
 
                 if (appKey == null)
