@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Threading;
 
-using GarriVel.AlienLights.Languages;
-using FXStudioNS.Globalization;
 using GarriVel.Reporter;
 
 namespace GarriVel.AlienLights

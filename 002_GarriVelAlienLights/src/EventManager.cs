@@ -1,12 +1,9 @@
 using System;
 using System.Threading;
-using GarriVel.Utilities.MiscLib;
 using GarriVel.Reporter;
 using GarriVel.AlienLights;
 using GarriVel.Utilities;
-using GarriVel.LowLevel;
 using GarriVel.EmailNotifier;
-using Outlook = Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using System.Text;
 

@@ -7,12 +7,10 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
-using AlienFXController;
 
 using GarriVel.Reporter;
 using GarriVel.Utilities;
 using GarriVel.AlienLights.Data;
-using GarriVel.AlienLights.Utilities;
 
 using System.Windows.Forms;
 
@@ -119,7 +117,7 @@ namespace GarriVel.AlienLights
         #region updateEvents declaration
 
         public event AlienLightsTray_Form.OnNewEmailEventHandler NewEmail;
-        public event AlienLightsTray_Form.OnNewEmailEventHandler NoEmails;
+        public event AlienLightsTray_Form.OnNoEmailsEventHandler NoEmails;
         public event AlienLightsTray_Form.OnThemeChangeEventHandler ThemeChanged;
         public event EventManager.RefreshControllerStatusHandler RefreshControllerStatus;
 
@@ -562,7 +560,7 @@ namespace GarriVel.AlienLights
             uint location = 0;
             // Device 1 holds the default scheme and device 2 every other type, so the standby
             // scheme lands in 2; writes always start at location 0.
-            byte DeviceNum = (visualizationItem.Type == VisualizationItem.VisualizationType.Default) ? (byte)1 : (byte)2; // write to Default eeprom
+            byte DeviceNum = (visualizationItem.Type == EventType.Default) ? (byte)1 : (byte)2; // write to Default eeprom
             bool bWriteResult = true;
 
             GroupPacket GroupInfoPacket = null;
@@ -626,7 +624,7 @@ namespace GarriVel.AlienLights
                 return false;
 
             uint location = 0;
-            byte DeviceNum = (visualizationItem.Type == VisualizationItem.VisualizationType.Default) ? (byte)1 : (byte)2; // write to Default eeprom
+            byte DeviceNum = (visualizationItem.Type == EventType.Default) ? (byte)1 : (byte)2; // write to Default eeprom
             bool bWriteResult = true;
 
             // The empty record is the same 8-byte size as a scheme record.
@@ -734,8 +732,8 @@ namespace GarriVel.AlienLights
 
             if (!result)
             {
-                String caption = GarriVel.AlienLights.Utilities.LocalizationManager.GetString("ControllerName", "Cyberel AlienFX Controller");
-                String text = GarriVel.AlienLights.Utilities.LocalizationManager.GetString("RebootingError", "There was an error rebooting the EEPROM.");
+                String caption = LocalizationManager.GetString("ControllerName", "Cyberel AlienFX Controller");
+                String text = LocalizationManager.GetString("RebootingError", "There was an error rebooting the EEPROM.");
 
                 // On failure a modal box is shown, so this blocks the calling thread until it is
                 // dismissed.
@@ -946,7 +944,7 @@ namespace GarriVel.AlienLights
 
         public void SetDisableStatus()
         {
-            String text = GarriVel.AlienLights.Utilities.LocalizationManager.GetString("ControllerCommunicationError", "There was an error while AlienFX Controller was communicating with the computer. This might have been caused due to a problem with the hardware or the software. \r\n\r\nClick here for more information about this error.");
+            String text = LocalizationManager.GetString("ControllerCommunicationError", "There was an error while AlienFX Controller was communicating with the computer. This might have been caused due to a problem with the hardware or the software. \r\n\r\nClick here for more information about this error.");
             AlienLightsTrayMainClass.DisableMonitoring(text);
 
             LogManager.Log(LogLevel.Fail, "SetLightsEffect", "Aborting SettingLights thread, not detecting USB connection");

@@ -1,5 +1,4 @@
 using System;
-using FreeLamp;
 using System.Windows.Forms;
 using System.Diagnostics;//for Debug
 using System.Threading; //for the threaded function in page header

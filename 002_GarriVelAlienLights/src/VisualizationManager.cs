@@ -1,16 +1,10 @@
 using System;
 using System.Windows.Forms;
-using GarriVel.LowLevel;
-using GarriVel.AlienLights.Modules;
-using AlienFX_SDK;
-using AlienFX_SDK.Settings;
-using GarriVel.Utilities.MiscLib;
 using System.Xml.Serialization;
 using GarriVel.Reporter;
 using System.Collections;
 using System.Text.RegularExpressions;
 using System.Threading;
-using GarriVel.AlienLights.Properties;
 using System.Data;
 using GarriVel.AlienLights.Data;
 

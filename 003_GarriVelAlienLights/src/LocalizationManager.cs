@@ -10,7 +10,7 @@ namespace GarriVel.AlienLights
 	public class LocalizationManager
 	{		
 		#region Members
-		private static string m_resourceFileName	= Application.StartupPath + @"\AlienwareAlienFXResources.dll";
+		private static string m_resourceFileName	= Application.StartupPath + @"\CyberelAlienFXResources.dll";
 		private static string m_resourceName		= @"CyberelAlienFXResources.Text";
 		private static ResourceManager m_resourceMgr;
 		private static CultureInfo m_ci;
