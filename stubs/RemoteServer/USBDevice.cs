@@ -14,6 +14,8 @@ namespace RemoteServer
     /// (0x07) rewinds; it answers reads (0x0A), the firmware version (0x0B) and the serial number
     /// (0x0D) through the next status request (0x06); a reboot (0x0C) closes every handle.
     /// When the environment variable USBDEVICE_LOG names a file, each report is appended to it.
+    /// While the file named by the environment variable USBDEVICE_FAIL exists, every report sent
+    /// fails, as with a controller that stopped answering.
     /// </summary>
     public class USBDevice
     {
@@ -68,6 +70,9 @@ namespace RemoteServer
             lock (DeviceLock)
             {
                 if (!OpenHandles.Contains(handle.ToInt32()) || report == null || report.Length < length || length != 9)
+                    return false;
+                string failFile = Environment.GetEnvironmentVariable("USBDEVICE_FAIL");
+                if (!string.IsNullOrEmpty(failFile) && File.Exists(failFile))
                     return false;
                 Log(">", report);
 

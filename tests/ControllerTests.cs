@@ -1,0 +1,357 @@
+extern alias Controller;
+
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using GarriVel.AlienLights;
+using GarriVel.AlienLights.Data;
+using GarriVel.Utilities;
+using Microsoft.Win32;
+using Xunit;
+using EventManager = Controller::GarriVel.AlienLights.EventManager;
+using EventType = Controller::GarriVel.AlienLights.EventType;
+using LightsZoneController = Controller::GarriVel.AlienLights.LightsZoneController;
+using LogManager = Controller::GarriVel.Reporter.LogManager;
+using ThemeManager = Controller::GarriVel.AlienLights.ThemeManager;
+using TrayForm = Controller::GarriVel.AlienLights.AlienLightsTray_Form;
+using TrayMainClass = Controller::GarriVel.AlienLights.AlienLightsTrayMainClass;
+using VisualizationItem = Controller::GarriVel.AlienLights.VisualizationItem;
+using VisualizationManager = Controller::GarriVel.AlienLights.VisualizationManager;
+
+namespace AlienLights.Tests
+{
+    /// <summary>
+    /// The Controller (002) playing the active theme on the device stand-in. Each test points the
+    /// user's active theme at a small theme of its own and logs the device's reports.
+    /// </summary>
+    public class ControllerTests : IDisposable
+    {
+        private const string ActiveThemeKey = @"Software\Cyberel\Cyberel AlienFX\ActiveTheme";
+        // The command of the Default visualization's first zone (LEDs 01 and 02) in red and in green.
+        private const string RedCommand = "00-03-01-00-00-03-F0-00-00";
+        private const string GreenCommand = "00-03-01-00-00-03-0F-00-00";
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ControllerTests");
+        private readonly string themeFile;
+        private readonly string deviceLog;
+        private readonly object savedTheme;
+
+        public ControllerTests()
+        {
+            Directory.CreateDirectory(folder);
+            themeFile = Path.Combine(folder, "test.ath");
+            deviceLog = Path.Combine(folder, "device.log");
+            File.Delete(deviceLog);
+            Environment.SetEnvironmentVariable("USBDEVICE_LOG", deviceLog);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(ActiveThemeKey))
+            {
+                savedTheme = key.GetValue("Theme");
+                key.SetValue("Theme", themeFile);
+            }
+            WriteTheme(Color.Red);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("USBDEVICE_LOG", null);
+            Environment.SetEnvironmentVariable("USBDEVICE_FAIL", null);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(ActiveThemeKey))
+            {
+                if (savedTheme != null)
+                    key.SetValue("Theme", savedTheme);
+                else
+                    key.DeleteValue("Theme", false);
+            }
+            Directory.Delete(folder, true);
+        }
+
+        #region Helpers
+
+        /// <summary>
+        /// A theme with LEDs 01..10: a Default visualization (LEDs 01 and 02 in the given colour,
+        /// LED 10 pulsing in a loop), a New Email visualization, a StandBy visualization and two
+        /// applications.
+        /// </summary>
+        private void WriteTheme(Color color)
+        {
+            ThemeDataset theme = new ThemeDataset();
+            theme.Theme.Rows.Add("Test", "Predator", "Basic");
+            for (int id = 1; id <= 10; id++)
+                theme.Led.Rows.Add(id, id.ToString("00"));
+            int visualization = AddVisualization(theme, "Default", 0, "");
+            AddZone(theme, visualization, false, "SetColor", color, "01", "02");
+            AddZone(theme, visualization, true, "Pulse", Color.Blue, "10");
+            AddZone(theme, AddVisualization(theme, "New_Email", 1, ""), false, "SetColor", Color.Blue, "03");
+            AddZone(theme, AddVisualization(theme, "StandBy", 2, ""), false, "SetColor", Color.White, "04");
+            AddZone(theme, AddVisualization(theme, "Notepad", 3, "notepad.exe"), false, "SetColor", Color.Green, "05");
+            AddZone(theme, AddVisualization(theme, "Calculator", 3, "calc.exe"), false, "SetColor", Color.Green, "06");
+            theme.WriteXml(themeFile);
+        }
+
+        private static int AddVisualization(ThemeDataset theme, string name, int type, string fileName)
+        {
+            return (int)theme.Visualization.Rows.Add(null, name, type, fileName)["Id"];
+        }
+
+        private static void AddZone(ThemeDataset theme, int visualization, bool loop, string action, Color color, params string[] leds)
+        {
+            int zone = (int)theme.Zone.Rows.Add(null, visualization, "Zone", true, loop, 0)["Id"];
+            foreach (string led in leds)
+                theme.ZoneLed.Rows.Add(zone, led);
+            theme.Action.Rows.Add(null, zone, action, "NoMotion", color.ToArgb(), Color.Black.ToArgb());
+        }
+
+        /// <summary>
+        /// Starts the Controller as its Main does: the tray form, loaded by showing it.
+        /// </summary>
+        private static TrayForm StartController(bool writeDefault)
+        {
+            TrayForm form = new TrayForm();
+            form.StartWritingDefaultVisualization = writeDefault;
+            TrayMainClass.MainForm = form;
+            form.Show();
+            return form;
+        }
+
+        private static void ExitController()
+        {
+            TrayMainClass.Exit();
+            TrayMainClass.MainForm = null;
+        }
+
+        /// <summary>
+        /// The reports sent to the device since the log was started.
+        /// </summary>
+        private string[] SentReports()
+        {
+            if (!File.Exists(deviceLog))
+                return new string[0];
+            return File.ReadAllLines(deviceLog).Where(l => l.StartsWith("> ")).Select(l => l.Substring(2)).ToArray();
+        }
+
+        private static string[] Eeprom(byte token, int length)
+        {
+            byte[] data = new byte[length];
+            Assert.True(new LEDcontrol().EEpromRead(token, token, (uint)length, data));
+            return Enumerable.Range(0, length / 8).Select(i => "00-" + BitConverter.ToString(data, i * 8, 8)).ToArray();
+        }
+
+        private static string EnableLog()
+        {
+            LogManager.Initialize("ControllerTests");
+            LogManager.EnableLog();
+            return Path.Combine(Path.GetTempPath(), "ControllerTests.log");
+        }
+
+        /// <summary>
+        /// Lets the form's thread run (calls from the listener thread arrive through BeginInvoke)
+        /// until the condition holds.
+        /// </summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(15);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(condition());
+        }
+
+        #endregion
+
+        [Fact]
+        public void StartPlaysTheDefaultVisualizationAndStoresIt()
+        {
+            StartController(false);
+            try
+            {
+                string[] sent = SentReports();
+                int start = Array.LastIndexOf(sent, "00-07-00-00-00-00-00-00-00");
+                Assert.Equal(new[] { RedCommand, "00-02-02-00-02-00-00-F0-00", "00-04-00-00-00-00-00-00-00", "00-05-00-00-00-00-00-00-00" },
+                    sent.Skip(start + 1).Where(r => !r.StartsWith("00-06")));
+                Assert.Equal(RedCommand, Eeprom(1, 8)[0]);
+            }
+            finally
+            {
+                ExitController();
+            }
+        }
+
+        [Fact]
+        public void WriteDefaultStoresTheSchemeWithoutPlayingIt()
+        {
+            WriteTheme(Color.Lime);
+            StartController(true);
+            try
+            {
+                Assert.Equal(GreenCommand, Eeprom(1, 8)[0]);
+                Assert.DoesNotContain("00-05-00-00-00-00-00-00-00", SentReports());
+            }
+            finally
+            {
+                ExitController();
+            }
+        }
+
+        [Fact]
+        public void LoggingWritesToTheApplicationsLogFile()
+        {
+            string logFile = EnableLog();
+            new ThemeManager();
+            Assert.Contains("Active theme " + themeFile, File.ReadAllText(logFile));
+        }
+
+        [Fact]
+        public void ConfigurationUpdatedByAnotherProcessSendsTheThemeAgain()
+        {
+            string logFile = EnableLog();
+            StartController(false);
+            try
+            {
+                WriteTheme(Color.Lime);
+                File.Delete(deviceLog);
+                TestHelpers.Run("AlienLights.Tests.exe", "set CONFIGURATION_UPDATED");
+
+                WaitFor(() => SentReports().Contains("00-05-00-00-00-00-00-00-00"));
+                Assert.Equal(2, SentReports().Count(r => r == GreenCommand));
+                Assert.Equal(GreenCommand, Eeprom(1, 8)[0]);
+                WaitFor(() => File.ReadAllText(logFile).Contains("Balloon: Updating info from Active Theme"));
+            }
+            finally
+            {
+                ExitController();
+            }
+        }
+
+        [Fact]
+        public void MonitoringFollowsTheControllerEventsAndStopsOnADeviceFailure()
+        {
+            string logFile = EnableLog();
+            TrayForm form = StartController(false);
+            try
+            {
+                new NamedEvent("DISABLE_CONTROLLER", true, false);
+                WaitFor(() => !form.IsMonitoringEnable);
+                File.Delete(deviceLog);
+                new NamedEvent("CONFIGURATION_UPDATED", true, false);
+                Thread.Sleep(300);
+                Assert.Empty(SentReports());
+
+                new NamedEvent("ENABLE_CONTROLLER", true, false);
+                WaitFor(() => form.IsMonitoringEnable);
+
+                string failFile = Path.Combine(folder, "unplugged");
+                File.WriteAllText(failFile, "");
+                Environment.SetEnvironmentVariable("USBDEVICE_FAIL", failFile);
+                new NamedEvent("CONFIGURATION_UPDATED", true, false);
+                WaitFor(() => !form.IsMonitoringEnable);
+                Assert.Contains("Fail Balloon: There was an error while AlienFX Controller was communicating", File.ReadAllText(logFile));
+                File.Delete(failFile);
+            }
+            finally
+            {
+                ExitController();
+            }
+        }
+
+        [Fact]
+        public void UpdateFirmwareWritesTheFileOfTheProgramFolder()
+        {
+            string firmwareFile = Path.Combine(Application.StartupPath, "TUSB3410.BIN");
+            byte[] firmware = Enumerable.Range(0, 150).Select(i => (byte)(i * 7)).ToArray();
+            File.WriteAllBytes(firmwareFile, firmware);
+            LightsZoneController controller = new LightsZoneController();
+            try
+            {
+                controller.Init();
+                Assert.True(controller.SendLatestFWVersion());
+
+                // The test token reads the firmware area back from its first address.
+                byte[] written = new byte[firmware.Length];
+                Assert.True(new LEDcontrol().EEpromRead(5, 0, (uint)written.Length, written));
+                Assert.Equal(firmware, written);
+            }
+            finally
+            {
+                controller.Dispose();
+                File.Delete(firmwareFile);
+            }
+        }
+
+        [Fact]
+        public void ExitResetsTheLightsAndStopsListening()
+        {
+            TrayForm form = StartController(false);
+            File.Delete(deviceLog);
+            ExitController();
+
+            Assert.True(form.IsDisposed);
+            Assert.Equal("00-07-00-00-00-00-00-00-00", SentReports().First());
+            // Once the listener's last wait is over, nobody waits on the controller's events: a
+            // signal stays unconsumed.
+            Thread.Sleep(100);
+            NamedEvent disable = new NamedEvent("DISABLE_CONTROLLER", true, true);
+            Thread.Sleep(200);
+            Assert.Equal(0u, NamedEvent.WaitForMultipleObjects(new[] { disable.EventHnd }, 0, false));
+        }
+
+        [Fact]
+        public void LookUpFindsTheVisualizationByTypeAndApplicationFile()
+        {
+            ThemeManager themeManager = new ThemeManager();
+
+            Assert.Equal(themeFile, themeManager.m_ActiveTheme);
+            Assert.Equal("Default", themeManager.GetDefaultVisualization().Row.Name);
+            Assert.Equal("New_Email", themeManager.LookUpVisualization(EventType.NewEmail, "").Row.Name);
+            VisualizationItem notepad = themeManager.LookUpVisualization(EventType.Application, "NOTEPAD.EXE");
+            Assert.Equal("Notepad", notepad.Row.Name);
+            Assert.Equal("notepad.exe", notepad.ApplicationName);
+            Assert.Null(themeManager.LookUpVisualization(EventType.Application, "other.exe"));
+            Assert.Equal(10, themeManager.GetLedsInfo().Rows.Count);
+        }
+
+        [Fact]
+        public void FocusOffRemovesThatApplicationsVisualization()
+        {
+            EventManager eventManager = new EventManager();
+            try
+            {
+                VisualizationManager manager = new VisualizationManager(eventManager);
+                manager.RefreshVisualization(EventType.Application, "notepad.exe", true);
+                manager.RefreshVisualization(EventType.Application, "calc.exe", true);
+                manager.RefreshVisualization(EventType.Application, "Notepad.exe", false);
+
+                Assert.Equal(new[] { "Default", "Calculator" },
+                    manager.GetVisualizationList().Cast<VisualizationItem>().Select(v => v.Row.Name));
+            }
+            finally
+            {
+                eventManager.StopMonitoring();
+            }
+        }
+
+        [Fact]
+        public void EEpromSchemeIsTheCommandsWithoutReportIdEndedByAnEmptyRecord()
+        {
+            LightsZoneController controller = new LightsZoneController();
+            try
+            {
+                controller.Init();
+                ThemeManager themeManager = new ThemeManager();
+                Assert.True(controller.SendToEEpromVisualization(themeManager.GetDefaultVisualization()));
+                Assert.True(controller.SendToEEpromVisualization(themeManager.LookUpVisualization(EventType.StandBy, "")));
+
+                Assert.Equal(new[] { RedCommand, "00-02-02-00-02-00-00-F0-00", "00-04-00-00-00-00-00-00-00", "00-00-00-00-00-00-00-00-00" }, Eeprom(1, 32));
+                Assert.Equal(new[] { "00-03-04-00-00-08-FF-F0-00", "00-00-00-00-00-00-00-00-00" }, Eeprom(2, 16));
+            }
+            finally
+            {
+                controller.Dispose();
+            }
+        }
+    }
+}
