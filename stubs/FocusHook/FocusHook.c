@@ -3,10 +3,10 @@
  * which Linux lacks. Built as libCyberelAlienFXHK.so, the name Mono probes for that import.
  * While hooking, a thread watches which X window has the focus on the display in $DISPLAY
  * (_NET_ACTIVE_WINDOW, else XGetInputFocus), asks the X server which process made it (X-Resource
- * extension) and takes that process's executable name (the .exe of a Mono program, else the file of /proc/<pid>/exe). On each
- * change it keeps the name that lost and the name that gained the focus, and signals the named event
- * APPLICATION_FOCUS_ON as GarriVel.Utilities.NamedEvent.Set does: an empty marker file
- * ($TMPDIR or /tmp)/GarriVel.NamedEvents/APPLICATION_FOCUS_ON. */
+ * extension) and takes that process's executable name: the .exe of a Mono program, else the file of
+ * /proc/<pid>/exe. On each change it keeps the name that lost and the name that gained the focus, and
+ * signals the named event APPLICATION_FOCUS_ON as GarriVel.Utilities.NamedEvent.Set does: an empty
+ * marker file ($TMPDIR or /tmp)/GarriVel.NamedEvents/APPLICATION_FOCUS_ON. */
 #include <X11/Xlib.h>
 #include <X11/Xatom.h>
 #include <X11/extensions/XRes.h>
