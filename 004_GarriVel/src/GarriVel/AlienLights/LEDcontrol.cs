@@ -30,7 +30,7 @@ namespace GarriVel.AlienLights
 		/// Public fields, so callers can retarget the device, but OpenDeviceIfNeeded resets
 		/// ProductId to 0x0511 before every search.
 		/// </summary>
-		public	int VendorId	= 0x186C;	//Cyberel USB Vendor ID (6268) UPDATED
+		public	int VendorId	= 0x187C;	//Cyberel USB Vendor ID (6268) UPDATED
 		public int ProductId	= 0x0511;	//Cyberel USB Product ID(1297) UPDATED
 		/// <summary>
 		/// Fallback product id, tried only when no device with ProductId is found.
