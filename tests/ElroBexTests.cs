@@ -218,6 +218,9 @@ namespace AlienLights.Tests
         public void FactoryInstallationUpgradesStoresTheModelAndCloses()
         {
             Rom("FW_106.ROM", 16);
+            RegistryKey maker = Registry.CurrentUser.CreateSubKey(@"Software\Cyberel");
+            foreach (string name in maker.GetSubKeyNames())
+                maker.OpenSubKey(name, true).DeleteValue("Model", false);
             Operator user = new Operator();
             user.Steps.Enqueue(Activate);
 
@@ -227,8 +230,7 @@ namespace AlienLights.Tests
             AssertUpgraded(deviceLog);
             // The code of "Hunter" in Models.xml, "HU", written at the model's location after the reboot.
             Assert.Contains("> 00-08-03-00-00-00-00-00-00\n> 00-48-55-00-00-00-00-00-00\n> 00-09-", deviceLog.Substring(deviceLog.IndexOf(Reboot)));
-            string key = Registry.CurrentUser.OpenSubKey(@"Software\Cyberel").GetSubKeyNames().Single();
-            Assert.Equal("Hunter", Registry.CurrentUser.OpenSubKey(@"Software\Cyberel\" + key).GetValue("Model"));
+            Assert.Contains("Hunter", maker.GetSubKeyNames().Select(name => maker.OpenSubKey(name).GetValue("Model")));
         }
 
         [Fact]
