@@ -1,6 +1,7 @@
 extern alias Controller;
 
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -11,6 +12,7 @@ using GarriVel.AlienLights.Data;
 using GarriVel.Utilities;
 using Microsoft.Win32;
 using Xunit;
+using AlienLightsHK = Controller::GarriVel.AlienLights.AlienLightsHK;
 using EventManager = Controller::GarriVel.AlienLights.EventManager;
 using EventType = Controller::GarriVel.AlienLights.EventType;
 using LightsZoneController = Controller::GarriVel.AlienLights.LightsZoneController;
@@ -33,6 +35,9 @@ namespace AlienLights.Tests
         // The command of the Default visualization's first zone (LEDs 01 and 02) in red and in green.
         private const string RedCommand = "00-03-01-00-00-03-F0-00-00";
         private const string GreenCommand = "00-03-01-00-00-03-0F-00-00";
+        // The commands of the New Email visualization (LED 03 blue) and of xmessage's (LED 07 green).
+        private const string EmailCommand = "00-03-03-00-00-04-00-F0-00";
+        private const string XMessageCommand = "00-03-07-00-00-40-0F-00-00";
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), "ControllerTests");
         private readonly string themeFile;
@@ -72,7 +77,7 @@ namespace AlienLights.Tests
 
         /// <summary>
         /// A theme with LEDs 01..10: a Default visualization (LEDs 01 and 02 in the given colour,
-        /// LED 10 pulsing in a loop), a New Email visualization, a StandBy visualization and two
+        /// LED 10 pulsing in a loop), a New Email visualization, a StandBy visualization and three
         /// applications.
         /// </summary>
         private void WriteTheme(Color color)
@@ -88,6 +93,7 @@ namespace AlienLights.Tests
             AddZone(theme, AddVisualization(theme, "StandBy", 2, ""), false, "SetColor", Color.White, "04");
             AddZone(theme, AddVisualization(theme, "Notepad", 3, "notepad.exe"), false, "SetColor", Color.Green, "05");
             AddZone(theme, AddVisualization(theme, "Calculator", 3, "calc.exe"), false, "SetColor", Color.Green, "06");
+            AddZone(theme, AddVisualization(theme, "XMessage", 3, "xmessage"), false, "SetColor", Color.Lime, "07");
             theme.WriteXml(themeFile);
         }
 
@@ -130,6 +136,17 @@ namespace AlienLights.Tests
             if (!File.Exists(deviceLog))
                 return new string[0];
             return File.ReadAllLines(deviceLog).Where(l => l.StartsWith("> ")).Select(l => l.Substring(2)).ToArray();
+        }
+
+        /// <summary>
+        /// The action commands of the last effect started on the device.
+        /// </summary>
+        private string[] LastEffect()
+        {
+            string[] sent = SentReports();
+            int start = Array.LastIndexOf(sent, "00-05-00-00-00-00-00-00-00");
+            int reset = start < 0 ? -1 : Array.LastIndexOf(sent, "00-07-00-00-00-00-00-00-00", start);
+            return sent.Skip(reset + 1).Take(start - reset - 1).Where(r => !r.StartsWith("00-06")).ToArray();
         }
 
         private static string[] Eeprom(byte token, int length)
@@ -297,6 +314,55 @@ namespace AlienLights.Tests
             NamedEvent disable = new NamedEvent("DISABLE_CONTROLLER", true, true);
             Thread.Sleep(200);
             Assert.Equal(0u, NamedEvent.WaitForMultipleObjects(new[] { disable.EventHnd }, 0, false));
+        }
+
+        [Fact]
+        public void FocusedApplicationIsLitUntilItLosesTheFocus()
+        {
+            LightsZoneController controller = new LightsZoneController();
+            Process windowManager = null;
+            try
+            {
+                controller.Init();
+                string[] defaultEffect = LastEffect();
+                Assert.Equal(1, AlienLightsHK.StartHooking());
+                // The window manager gives the focus to xmessage, which closes itself after 3 s.
+                windowManager = Process.Start(new ProcessStartInfo("openbox", "--startup \"xmessage -timeout 3 focus\"") { UseShellExecute = false });
+
+                WaitFor(() => LastEffect().Contains(XMessageCommand));
+                WaitFor(() => LastEffect().SequenceEqual(defaultEffect));
+            }
+            finally
+            {
+                AlienLightsHK.StopHooking();
+                windowManager?.Kill();
+                controller.Dispose();
+            }
+        }
+
+        [Fact]
+        public void UnreadMailIsLitUntilItIsRead()
+        {
+            string inbox = Directory.CreateDirectory(Path.Combine(folder, "inbox")).FullName;
+            File.WriteAllText(Path.Combine(inbox, "1.eml"), "Subject: hello\n\nhi\n");
+            Environment.SetEnvironmentVariable("OUTLOOK_INBOX", inbox);
+            LightsZoneController controller = new LightsZoneController();
+            try
+            {
+                controller.Init();
+                string[] defaultEffect = LastEffect();
+                EventManager.StartMonitoringEMail();
+
+                WaitFor(() => LastEffect().Contains(EmailCommand));
+                File.Move(Path.Combine(inbox, "1.eml"), Path.Combine(inbox, "1.eml:2,S"));
+                WaitFor(() => LastEffect().SequenceEqual(defaultEffect));
+            }
+            finally
+            {
+                EventManager.StopMonitoringEMail();
+                controller.Dispose();
+                Environment.SetEnvironmentVariable("OUTLOOK_INBOX", null);
+            }
         }
 
         [Fact]

@@ -108,7 +108,8 @@ namespace GarriVel.AlienLights
         #region Events Handling
         /// <summary>
         /// Starts the lights controller, then plays the active theme (or, with /writedefault,
-        /// writes its default visualization to the controller's memory).
+        /// writes its default visualization to the controller's memory), and starts watching the
+        /// window focus and the inbox.
         /// </summary>
         private void AlienLightsTray_Form_Load(object sender, EventArgs e)
         {
@@ -120,6 +121,10 @@ namespace GarriVel.AlienLights
                 m_LightsZoneController.WriteDefaultVisualization();
             else
                 m_LightsZoneController.EstablishThemeActive();
+
+            AlienLightsHK.InitializeLibrary(Handle);
+            AlienLightsHK.StartHooking();
+            EventManager.StartMonitoringEMail();
         }
 
         private void AlienLightsTray_Form_Shown(object sender, EventArgs e)
@@ -181,6 +186,7 @@ namespace GarriVel.AlienLights
                 return;
             }
             m_MonitoringEnable = false;
+            AlienLightsHK.DisableHook();
             m_LightsZoneController.StopMonitoring();
         }
 
@@ -192,6 +198,7 @@ namespace GarriVel.AlienLights
                 return;
             }
             m_MonitoringEnable = true;
+            AlienLightsHK.EnableHook();
             m_LightsZoneController.StartMonitoring();
         }
 
@@ -216,6 +223,8 @@ namespace GarriVel.AlienLights
         /// </summary>
         public void ClosingApplication()
         {
+            AlienLightsHK.StopHooking();
+            EventManager.StopMonitoringEMail();
             m_LightsZoneController.ShutdownLights();
             m_LightsZoneController.Dispose();
             Tray_notifyIcon.Visible = false;

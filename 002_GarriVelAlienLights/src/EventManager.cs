@@ -4,6 +4,7 @@ using GarriVel.Reporter;
 using GarriVel.AlienLights;
 using GarriVel.Utilities;
 using GarriVel.EmailNotifier;
+using Outlook = Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using System.Text;
 
