@@ -1,7 +1,7 @@
 namespace GarriVel.AlienLights
 {
 	/// <summary>
-	/// Carries the new Selected state of an image button.
+	/// Carries the new Selected state of an ImageButtonControl.
 	/// </summary>
 	public class ButtonSelectedEventArg
 	{
