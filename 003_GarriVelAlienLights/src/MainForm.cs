@@ -2045,6 +2045,8 @@ namespace GarriVel.AlienLights
                 }
 
                 appKey.SetValue("Theme", themeManager.ThemeFileName);
+                // Written out at once: the controller reads it as soon as it is signalled.
+                appKey.Flush();
             }
             catch (System.Exception e)
             {
