@@ -6,9 +6,9 @@ using System.Windows.Forms;
 namespace GarriVel.AlienLights.CustomAutoScrollPanel
 {
     /// <summary>
-    /// Panel that scrolls its content with its own scroll bars, reports every vertical and
-    /// horizontal scroll through an event, and can be scrolled from code the same way, so that two
-    /// panels can be kept level. Positions count in pixels from the top left of the content; a
+    /// Panel that scrolls its content with its own scroll bars, reports every vertical scroll
+    /// through an event, and can be scrolled from code the same way, so that two panels can be
+    /// kept level. Positions count in pixels from the top left of the content; a
     /// range's maximum follows the content size.
     /// </summary>
     public class ScrollablePanel : Panel
@@ -25,9 +25,6 @@ namespace GarriVel.AlienLights.CustomAutoScrollPanel
         #region Events
         [Category("Action"), Description("Event fired when the content scrolls vertically.")]
         public event ScrollEventHandler ScrollVertical;
-
-        [Category("Action"), Description("Event fired when the content scrolls horizontally.")]
-        public event ScrollEventHandler ScrollHorizontal;
         #endregion
 
         public ScrollablePanel()
@@ -139,15 +136,13 @@ namespace GarriVel.AlienLights.CustomAutoScrollPanel
         }
 
         /// <summary>
-        /// Scrolls horizontally as the event says and raises ScrollHorizontal.
+        /// Scrolls horizontally as the event says.
         /// </summary>
         public void performScrollHorizontal(ScrollEventArgs e)
         {
             if (!_EnableAutoScrollHorizontal)
                 return;
             AutoScrollHPos = NewPosition(e, _AutoScrollHorizontalMinimum, AutoScrollHorizontalMaximum);
-            if (ScrollHorizontal != null)
-                ScrollHorizontal(this, new ScrollEventArgs(e.Type, AutoScrollHPos, ScrollOrientation.HorizontalScroll));
         }
 
         private static int NewPosition(ScrollEventArgs e, int minimum, int maximum)
@@ -167,13 +162,12 @@ namespace GarriVel.AlienLights.CustomAutoScrollPanel
 
         #region Event handling
         /// <summary>
-        /// Passes on the scrolls made with the panel's own scroll bars.
+        /// Passes on the vertical scrolls made with the panel's own scroll bar.
         /// </summary>
         private void ScrollablePanel_Scroll(object sender, ScrollEventArgs e)
         {
-            ScrollEventHandler handler = e.ScrollOrientation == ScrollOrientation.VerticalScroll ? ScrollVertical : ScrollHorizontal;
-            if (handler != null)
-                handler(this, e);
+            if (e.ScrollOrientation == ScrollOrientation.VerticalScroll && ScrollVertical != null)
+                ScrollVertical(this, e);
         }
         #endregion
     }
