@@ -487,7 +487,7 @@ namespace GarriVel.AlienLights
 		{
 			// Before any edit, a stored colour whose RGB is zero (alpha ignored by the 0x00FFFFFF
 			// mask) is shown as white, because black is refused on Ok. After an edit, the current
-			// picker colour is used instead.
+			// picker colour is carried over from another action type, and a morph colour keeps its own.
 			Color color = Color.White;
 			switch (colorToSet)
 			{
@@ -506,14 +506,14 @@ namespace GarriVel.AlienLights
 					break;
 				case ColorToAffect.First:
 					color = Color.FromArgb(action.Color1);
-					color = (m_bModified == false) ? ((action.Color1 & 0x00FFFFFF) == 0) ? Color.White : color : colorPicker.SelectedColor;
+					color = (m_bModified == false) ? ((action.Color1 & 0x00FFFFFF) == 0) ? Color.White : color : morphRadioButton.Checked ? firstMorphColor.Color : colorPicker.SelectedColor;
 					firstMorphColor.Color = color;
 					colorPicker.SelectedColor = firstMorphColor.Color;
 					SetButtonActive(firstMorphColor);
 					break;
 				case ColorToAffect.Second:
 					color = Color.FromArgb(action.Color2);
-					color = (m_bModified == false) ? ((action.Color2 & 0x00FFFFFF) == 0) ? Color.White : color : colorPicker.SelectedColor;
+					color = (m_bModified == false) ? ((action.Color2 & 0x00FFFFFF) == 0) ? Color.White : color : morphRadioButton.Checked ? secondMorphColor.Color : colorPicker.SelectedColor;
 					secondMorphColor.Color = color;
 					colorPicker.SelectedColor = secondMorphColor.Color;
 					SetButtonActive(secondMorphColor);

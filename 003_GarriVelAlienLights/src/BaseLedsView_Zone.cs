@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
+using GarriVel.AlienLights.Data;
 
 namespace GarriVel.AlienLights
 {
@@ -66,9 +67,9 @@ namespace GarriVel.AlienLights
                 int hsIndex = 0;
 
                 if (_ThemeManager != null && _ThemeManager.CurrentVisualization != null)
-                    foreach (Zone z in _ThemeManager.CurrentVisualization.ZoneList)
+                    foreach (SystemLeds.ZoneRow z in ThemeManager.GetDefaultZones())
                     {
-                        string key = string.Format("{0:00}", z.Id);
+                        string key = string.Format("{0:00}", Convert.ToInt32(z.Zone_Id));
                         int ledCount = 0;
                         string currentKey = "";
                         string oriStringName = "";
@@ -87,7 +88,7 @@ namespace GarriVel.AlienLights
                                 // "01", "02", ... in load order; the per-zone counter only probes
                                 // resource names.
                                 currentKey = string.Format("{0:00}", ++hsIndex);
-                                InsertHotSpot(z.Name, currentKey, origStringValue);
+                                InsertHotSpot(z.ZoneName, currentKey, origStringValue);
                             }
 
                         } while (origStringValue != null);

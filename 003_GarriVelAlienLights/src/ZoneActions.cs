@@ -102,7 +102,9 @@ namespace GarriVel.AlienLights
 		}
 
 		/// <summary>
-		/// Selecting the zone selects its button and raises ZoneActionsSelected.
+		/// Selecting the zone selects its button and its current action and raises
+		/// ZoneActionsSelected; deselecting it deselects both, so only the current zone shows a
+		/// selected action.
 		/// </summary>
 		public bool Selected
 		{
@@ -113,6 +115,8 @@ namespace GarriVel.AlienLights
 					return;
 				_Selected = value;
 				_ZoneButton.Selected = value;
+				if (_CurrentActionButton != null)
+					_CurrentActionButton.Selected = value;
 				if (ZoneActionsSelected != null)
 					ZoneActionsSelected(this, new ZoneSelectedEventArg(_Selected, Loop));
 			}

@@ -31,7 +31,6 @@ namespace GarriVel.AlienLights
         private ThemeManager _ThemeManager;
         private BaseLedsView_Zone _BaseLedsViewZone;
         private HotSpot _CurrentHotSpot = null;
-        private System.Timers.Timer _TimerPreview = null;
         private CurrentActionZoneList _CurrentActionZoneList = null;
         private AutoResetEvent _WaitForPreviewEnd = new AutoResetEvent(false);
 
@@ -430,6 +429,7 @@ namespace GarriVel.AlienLights
 
         /// <summary>
         /// Mode = Advanced : assigns to each led hotspot the zone of its led
+        /// Mode = Basic : assigns to each zone hotspot the zone at its position
         /// </summary>
         public void InitializeHotSpotsZone()
         {
@@ -448,6 +448,9 @@ namespace GarriVel.AlienLights
                         _BaseLedsViewZone.SetZoneToHotSpot(sFrom, getZone);
                     }
                 }
+                else
+                    foreach (Zone zone in _ThemeManager.CurrentVisualization.ZoneList)
+                        _BaseLedsViewZone.SetZoneToHotSpot((zone.Position + 1).ToString(), zone.Name);
             }
             catch (Exception ex)
             {
@@ -512,33 +515,21 @@ namespace GarriVel.AlienLights
             if (_CurrentActionZoneList.Count == 0)
                 return;
             // Begin Preview
-            _TimerPreview = new System.Timers.Timer(500);
-            _TimerPreview.Elapsed += new System.Timers.ElapsedEventHandler(DrawPreview_TimerTick);
             // Clear any signal left from an earlier preview, so that WaitOne waits for this run
             // instead of returning at once.
             _WaitForPreviewEnd.Reset();
-            // The first frame is drawn straight away. The timer is only started at the end of
-            // DrawPreview, so the first tick comes 500 ms after this frame.
-            DrawPreview();
-            // This blocks the calling thread until DrawPreview finds no zones left and sets the
-            // event. No SynchronizingObject is set on the timer, so every frame after the first is
-            // drawn from a thread-pool thread while this call waits.
-            _WaitForPreviewEnd.WaitOne();
+            // The frames are drawn on this thread, 500 ms apart, until DrawPreview finds no zones
+            // left and sets the event.
+            do
+            {
+                DrawPreview();
+            } while (!_WaitForPreviewEnd.WaitOne(500));
             Draw();
             SetCursor(cur);
         }
 
-        private void DrawPreview_TimerTick(object sender, System.Timers.ElapsedEventArgs e)
-        {
-            DrawPreview();
-        }
-
         private void DrawPreview()
         {
-            // Stopping the timer on entry and restarting it at the end keeps ticks from
-            // overlapping. Frames are spaced 500 ms after each draw finishes, not on a fixed
-            // schedule.
-            _TimerPreview.Stop();
             if (_CurrentActionZoneList.Count == 0)
             {
                 _WaitForPreviewEnd.Set();
@@ -556,14 +547,15 @@ namespace GarriVel.AlienLights
                 }
                 if (currentActionZone.ProcessNextTime)
                 {
-                    // get color in current time
+                    // get color in current time; an action without frames shows none and is passed
                     int counterCurrentFrame = action.PreviewFrames - currentActionZone.CountPreview;
-                    zoneColorList.Add(new ZoneColor(currentActionZone.ZoneName, currentActionZone.CurrentAction.GetColorInCurrentTime(counterCurrentFrame)));
+                    if (currentActionZone.CountPreview > 0)
+                        zoneColorList.Add(new ZoneColor(currentActionZone.ZoneName, currentActionZone.CurrentAction.GetColorInCurrentTime(counterCurrentFrame)));
                     currentActionZone.CountPreview--;
                     // When the countdown reaches zero, the zone moves on to its next action. After
                     // its last action it is queued for removal, so the preview ends once every
                     // zone has run through its actions.
-                    if (currentActionZone.CountPreview == 0)
+                    if (currentActionZone.CountPreview <= 0)
                     {
                         // Loop
                         if (_ThemeManager.CurrentVisualization.ZoneList[currentActionZone.ZoneName].ActionList.Count == currentActionZone.Index + 1)
@@ -593,7 +585,6 @@ namespace GarriVel.AlienLights
             {
                 _CurrentActionZoneList.Remove(currentActionZone);
             }
-            _TimerPreview.Start();
         }
 
         #endregion

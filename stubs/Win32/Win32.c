@@ -90,6 +90,13 @@ int SendMessage(void *hWnd, int msg, int wParam, int lParam)
 static unsigned long current_cursor = 0;
 static Window cursor_window = None;
 
+static int ignore_error(Display *d, XErrorEvent *e)
+{
+	(void)d;
+	(void)e;
+	return 0;
+}
+
 void *GetCursor(void)
 {
 	return (void *)current_cursor;
@@ -114,7 +121,12 @@ void *SetCursor(void *hCursor)
 		while (XQueryPointer(d, w, &root, &child, &rx, &ry, &wx, &wy, &mask) && child != None)
 			w = child;
 		if (w != DefaultRootWindow(d)) {
+			/* A cursor that Mono has only just made may not have reached the server yet: the
+			   window then keeps its cursor this time, and the X error is dropped. */
+			XErrorHandler handler = XSetErrorHandler(ignore_error);
 			XDefineCursor(d, w, (Cursor)current_cursor);
+			XSync(d, False);
+			XSetErrorHandler(handler);
 			cursor_window = w;
 		}
 	}
