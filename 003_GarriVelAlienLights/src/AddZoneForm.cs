@@ -176,7 +176,7 @@ namespace GarriVel.AlienLights
 			if(themeManager.CurrentVisualization.ZoneList.ValidateZoneName(edtName.Text))
 			{
 				if(ZoneAdd != null)
-					ZoneAdd(edtName.Text);
+					ZoneAdd(edtName.Text.Trim());
 				
 				edtName.Clear();
 

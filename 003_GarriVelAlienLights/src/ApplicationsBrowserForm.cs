@@ -51,7 +51,9 @@ namespace GarriVel.AlienLights
 				if(selNode!= null)
 					_result = (selNode.Tag != null)?Applications_treeView.SelectedNode.Text :System.IO.Path.GetFileNameWithoutExtension(_FileName);
 				else
-					_result =System.IO.Path.GetFileNameWithoutExtension(_FileName);
+					// Mono forgets the selected node once the closed dialog's handle is destroyed,
+					// so the shortcut's name is also kept when it is selected.
+					_result = (_ApplicationName != string.Empty) ? _ApplicationName : System.IO.Path.GetFileNameWithoutExtension(_FileName);
 
 				return _result;
 			}
@@ -228,6 +230,7 @@ namespace GarriVel.AlienLights
 		{
 			//Clear selection
 			Applications_treeView.SelectedNode = null;
+			_ApplicationName = string.Empty;
 			//Create dialog
 			OpenFileDialog dlg = new OpenFileDialog();			
 			//Filters, initial directories, etc.
@@ -252,16 +255,16 @@ namespace GarriVel.AlienLights
 			// Get application folder
 			string sAppPath =Environment.GetFolderPath(Environment.SpecialFolder.Programs);
 			// Add all applications from the application folder
-			AddApplicationsToTree(null, sAppPath);
+			if (System.IO.Directory.Exists(sAppPath))
+				AddApplicationsToTree(null, sAppPath);
 			
 			// Get common programs
 			System.Text.StringBuilder path = new System.Text.StringBuilder(260);
-			// The result is not checked. On failure the path stays empty and the directory scan
-			// below will throw.
 			SHGetSpecialFolderPath(IntPtr.Zero, path, CSIDL_COMMON_PROGRAMS, false);
 			string sCommonPath = path.ToString();
 			// Add all applications from the common programs folder
-			AddApplicationsToTree(null, sCommonPath);
+			if (System.IO.Directory.Exists(sCommonPath))
+				AddApplicationsToTree(null, sCommonPath);
 		}
 		
 		/// <summary>
@@ -492,6 +495,7 @@ namespace GarriVel.AlienLights
 			if(System.IO.File.Exists(sTag))
 			{								
 				_FileName = sTag;
+				_ApplicationName = e.Node.Text;
 			}
 			else
 			{

@@ -1611,7 +1611,7 @@ namespace GarriVel.AlienLights
                     Visualization askedVisualization = themeManager.VisualizationList[currentTVName];
                     themeManager.VisualizationList.Remove(askedVisualization);
 
-                    treeViewVisualizations.Nodes.Remove(treeViewVisualizations.SelectedNode);
+                    treeViewVisualizations.SelectedNode.Remove();
                     // Selecting the Applications root runs AfterSelect with its text, which clears
                     // the workspace and disables Remove again.
                     treeViewVisualizations.SelectedNode = treeViewVisualizations.Nodes[NODE_APPLICATION];
@@ -2238,6 +2238,7 @@ namespace GarriVel.AlienLights
         {
             //Clear the tree.
             treeViewVisualizations.Nodes.Clear();
+            UpdateTreeButtonsEnabled(null);
         }
 
         /// <summary>

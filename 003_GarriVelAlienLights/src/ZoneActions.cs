@@ -55,6 +55,10 @@ namespace GarriVel.AlienLights
 		private ImageCheckBox _LoopCheckBox;
 		private Label _LoopLabel;
 		private ArrayList _ActionButtons = new ArrayList();
+		// Takes the row's height in the actions panel, whose scroll range (that the zones panel
+		// follows) then covers every zone, with or without actions; the zones panel's client
+		// area is a horizontal scroll bar lower.
+		private Panel _ActionsRow = new Panel();
 		private ScrollablePanel _ZonesPanel;
 		private ScrollablePanel _ActionsPanel;
 		private Point _Location;
@@ -88,6 +92,8 @@ namespace GarriVel.AlienLights
 			_LoopLabel.Text = LocalizationManager.GetString("Loop", "Loop");
 			zonesPanel.Controls.Add(_LoopLabel);
 
+			_ActionsRow.Width = 1;
+			actionsPanel.Controls.Add(_ActionsRow);
 			foreach (Action action in actionList)
 				NewActionButton(action);
 
@@ -166,6 +172,7 @@ namespace GarriVel.AlienLights
 			_ZonesPanel.Controls.Remove(_ZoneButton);
 			_ZonesPanel.Controls.Remove(_LoopCheckBox);
 			_ZonesPanel.Controls.Remove(_LoopLabel);
+			_ActionsPanel.Controls.Remove(_ActionsRow);
 			foreach (ImageButtonAction button in _ActionButtons)
 				_ActionsPanel.Controls.Remove(button);
 			_ActionButtons.Clear();
@@ -181,6 +188,7 @@ namespace GarriVel.AlienLights
 			_ZoneButton.Location = new Point(topLeft.X + 2, topLeft.Y + (ROW_HEIGHT - _ZoneButton.Height) / 2);
 			_LoopCheckBox.Location = new Point(_ZoneButton.Right + 8, topLeft.Y + 6);
 			_LoopLabel.Location = new Point(_ZoneButton.Right + 2, _LoopCheckBox.Bottom + 2);
+			_ActionsRow.Bounds = new Rectangle(0, topLeft.Y, 1, GetHeight() + SystemInformation.HorizontalScrollBarHeight);
 			for (int i = 0; i < _ActionButtons.Count; i++)
 			{
 				ImageButtonAction button = (ImageButtonAction)_ActionButtons[i];

@@ -446,6 +446,7 @@ namespace GarriVel.AlienLights
 				Zone zone = new Zone(zoneName, false, false, _ThemeManager.CurrentVisualization.ZoneList.Count);
 				_ThemeManager.CurrentVisualization.ZoneList.Add(zone);
 				LoadZoneActions(zone);
+				_ThemeManager.IsModified = true;
 				// The command buttons change state only at these two limits: the first zone
 				// enables the zone-dependent buttons, and reaching ZONES_MAXIMUM disables Add
 				// Zone.
@@ -466,6 +467,7 @@ namespace GarriVel.AlienLights
 				_ThemeManager.CurrentVisualization.ZoneList[_CurrentZoneActions.ZoneName].Name = zoneName;
 				_CurrentZoneActions._ZoneButton.ButtonText = zoneName;
 				_CurrentZoneActions.ZoneName = zoneName;
+				_ThemeManager.IsModified = true;
 
 				if ( ValuesChanged != null )
 					ValuesChanged(null,null);

@@ -100,11 +100,12 @@ namespace GarriVel.AlienLights.CustomAutoScrollPanel
         }
 
         /// <summary>
-        /// The farthest vertical position: the content height beyond the visible height.
+        /// The farthest vertical position: the content height beyond the visible height (that the
+        /// vertical scroll bar gives: Mono counts the scroll bars in the client size).
         /// </summary>
         public int AutoScrollVerticalMaximum
         {
-            get { return Math.Max(_AutoScrollVerticalMinimum, this.DisplayRectangle.Height - this.ClientSize.Height); }
+            get { return Math.Max(_AutoScrollVerticalMinimum, this.VerticalScroll.Visible ? this.VerticalScroll.Maximum - this.VerticalScroll.LargeChange + 1 : 0); }
             set { }
         }
 
@@ -162,11 +163,12 @@ namespace GarriVel.AlienLights.CustomAutoScrollPanel
 
         #region Event handling
         /// <summary>
-        /// Passes on the vertical scrolls made with the panel's own scroll bar.
+        /// Passes on the vertical scrolls made with the panel's own scroll bar (Mono's scroll bars
+        /// report no orientation: with no horizontal bar shown, a scroll is vertical).
         /// </summary>
         private void ScrollablePanel_Scroll(object sender, ScrollEventArgs e)
         {
-            if (e.ScrollOrientation == ScrollOrientation.VerticalScroll && ScrollVertical != null)
+            if ((e.ScrollOrientation == ScrollOrientation.VerticalScroll || !HorizontalScroll.Visible) && ScrollVertical != null)
                 ScrollVertical(this, e);
         }
         #endregion
