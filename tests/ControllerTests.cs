@@ -135,7 +135,7 @@ namespace AlienLights.Tests
         {
             if (!File.Exists(deviceLog))
                 return new string[0];
-            return File.ReadAllLines(deviceLog).Where(l => l.StartsWith("> ")).Select(l => l.Substring(2)).ToArray();
+            return TestHelpers.ReadLog(deviceLog).Split(new[] { Environment.NewLine }, StringSplitOptions.None).Where(l => l.StartsWith("> ")).Select(l => l.Substring(2)).ToArray();
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace AlienLights.Tests
         {
             string logFile = EnableLog();
             new ThemeManager();
-            Assert.Contains("Active theme " + themeFile, File.ReadAllText(logFile));
+            Assert.Contains("Active theme " + themeFile, TestHelpers.ReadLog(logFile));
         }
 
         [Fact]
@@ -236,7 +236,7 @@ namespace AlienLights.Tests
                 WaitFor(() => SentReports().Contains("00-05-00-00-00-00-00-00-00"));
                 Assert.Equal(2, SentReports().Count(r => r == GreenCommand));
                 Assert.Equal(GreenCommand, Eeprom(1, 8)[0]);
-                WaitFor(() => File.ReadAllText(logFile).Contains("Balloon: Updating info from Active Theme"));
+                WaitFor(() => TestHelpers.ReadLog(logFile).Contains("Balloon: Updating info from Active Theme"));
             }
             finally
             {
@@ -266,7 +266,7 @@ namespace AlienLights.Tests
                 Environment.SetEnvironmentVariable("USBDEVICE_FAIL", failFile);
                 new NamedEvent("CONFIGURATION_UPDATED", true, false);
                 WaitFor(() => !form.IsMonitoringEnable);
-                Assert.Contains("Fail Balloon: There was an error while AlienFX Controller was communicating", File.ReadAllText(logFile));
+                Assert.Contains("Fail Balloon: There was an error while AlienFX Controller was communicating", TestHelpers.ReadLog(logFile));
                 File.Delete(failFile);
             }
             finally

@@ -51,7 +51,7 @@ namespace AlienLights.Tests
         /// </summary>
         private string Log()
         {
-            return File.Exists(log) ? string.Join("\n", File.ReadAllLines(log)) + "\n" : "";
+            return File.Exists(log) ? TestHelpers.ReadLog(log).Replace(Environment.NewLine, "\n") : "";
         }
 
         private static string L(string key, string neutral)

@@ -19,6 +19,15 @@ namespace AlienLights.Tests
         }
 
         /// <summary>
+        /// Reads a log that a program may be writing at the same time.
+        /// </summary>
+        public static string ReadLog(string file)
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
+        }
+
+        /// <summary>
         /// Runs a program of bin/ under Mono and returns what it printed.
         /// </summary>
         public static string Run(string program, string arguments, int timeoutMs = 60000)

@@ -161,7 +161,11 @@ namespace RemoteServer
         {
             string logFile = Environment.GetEnvironmentVariable("USBDEVICE_LOG");
             if (!string.IsNullOrEmpty(logFile))
-                File.AppendAllText(logFile, direction + " " + BitConverter.ToString(report, 0, 9) + Environment.NewLine);
+            {
+                // Shared, so that a reader of the log never makes a report fail.
+                using (StreamWriter writer = new StreamWriter(new FileStream(logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)))
+                    writer.WriteLine(direction + " " + BitConverter.ToString(report, 0, 9));
+            }
         }
     }
 }

@@ -44,7 +44,9 @@ namespace GarriVel.Reporter
             lock (LogLock)
             {
                 string line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1,-4} {2}{3}: {4}", DateTime.Now, level, new string(' ', 2 * m_IndentLevel), source, message);
-                File.AppendAllText(m_LogFileName, line + Environment.NewLine);
+                // Shared, so that a reader of the log never makes logging fail.
+                using (StreamWriter writer = new StreamWriter(new FileStream(m_LogFileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)))
+                    writer.WriteLine(line);
             }
         }
 
