@@ -245,7 +245,7 @@ namespace AlienLights.Tests
                 Click(Field<ArrayList>(ZoneRow(form, "Logo"), "_ActionButtons").Cast<Control>().ElementAt(2));
                 ClickZonesActionsButton(form, "RemoveAction_imageButtonControl");
                 Assert.Equal(2, Zone("Logo").ActionList.Count);
-                Assert.Equal(1, Zone("Keyboard").ActionList.Count);
+                Assert.Single(Zone("Keyboard").ActionList);
 
                 // The Loop box of Lid changes Lid only.
                 Click(Field<Control>(ZoneRow(form, "Lid"), "_LoopCheckBox"));
@@ -305,7 +305,7 @@ namespace AlienLights.Tests
 
                 // Six morph frames from red towards blue, then red again.
                 Assert.Equal(6, keyboard.Select(color => color.ToArgb()).Distinct().Count());
-                Assert.True(keyboard.Any(color => color.B > 200 && color.R < 50));
+                Assert.Contains(keyboard, color => color.B > 200 && color.R < 50);
                 Assert.Equal(new[] { Color.Lime.ToArgb(), Color.Black.ToArgb() }, speakers.Select(color => color.ToArgb()).Distinct().Take(2));
                 Assert.Equal(Color.Red.ToArgb(), MapPixel(form, Led01).ToArgb());
                 ThemeManager.GetInstance().IsModified = false;
