@@ -22,51 +22,29 @@ namespace AlienLights.Tests
     /// through the controls as a user does them: clicks on the map, on the buttons and in the
     /// action dialog. Message boxes are answered Yes / Ok.
     /// </summary>
-    public class EditorActionsTests : IDisposable
+    public class EditorActionsTests : EditorWindowTests
     {
         // Centres of LED 01 (Keyboard) and LED 03 (Speakers) on the Predator map.
         private static readonly Point Led01 = new Point(139, 115), Led03 = new Point(299, 115);
 
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "EditorActionsTests." + Guid.NewGuid().ToString("N"));
-        private readonly HashSet<Form> m_Answered = new HashSet<Form>();
-        private readonly Timer m_Answerer = new Timer();
         private readonly List<string> m_Messages = new List<string>();
         private System.Action<ActionForm> m_ActionDialog = form => { };
 
         public EditorActionsTests()
         {
-            Directory.CreateDirectory(m_Folder);
-            Registry.LocalMachine.CreateSubKey(@"Software\Cyberel\Cyberel AlienFX").SetValue("Model", "Predator");
-            ApplicationSettings.ShowGettingStartedDialog = false;
-            Registry.CurrentUser.CreateSubKey(@"Software\Cyberel\Cyberel AlienFX\ActiveTheme").SetValue("Theme", Theme("Active.ath", false));
-            ThemeManager.DSSystemLeds.Clear();
-
-            m_Answerer.Interval = 50;
-            m_Answerer.Tick += AnswerDialogs;
-            m_Answerer.Start();
-        }
-
-        public void Dispose()
-        {
-            m_Answerer.Dispose();
-            Directory.Delete(m_Folder, true);
+            SetActiveTheme(Theme("Active.ath", false));
         }
 
         #region Helpers
 
-        private void AnswerDialogs(object sender, EventArgs e)
+        protected override void Answer(Form form)
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            if (form is ActionForm)
+                m_ActionDialog((ActionForm)form);
+            else if (form is BaseDialogForm)
             {
-                if (!form.Modal || !m_Answered.Add(form))
-                    continue;
-                if (form is ActionForm)
-                    m_ActionDialog((ActionForm)form);
-                else if (form is BaseDialogForm)
-                {
-                    m_Messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(control => control.Text)));
-                    typeof(BaseDialogForm).GetMethod("AcceptButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                }
+                m_Messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(control => control.Text)));
+                typeof(BaseDialogForm).GetMethod("AcceptButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
             }
         }
 
@@ -88,11 +66,6 @@ namespace AlienLights.Tests
             form.SetThemeToOpen(theme);
             form.Show();
             return form;
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static void Raise(Control control, string method, EventArgs e)

@@ -21,67 +21,31 @@ namespace AlienLights.Tests
     /// The Editor (003): its theme jobs through MainForm, its menu and ThemeManager, with the
     /// dialogs they show answered as a user would (Ok / Yes, or Cancel / No).
     /// </summary>
-    public class EditorTests : IDisposable
+    public class EditorTests : EditorWindowTests
     {
-        private const string ActiveThemeKey = @"Software\Cyberel\Cyberel AlienFX\ActiveTheme";
-
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "EditorTests." + Guid.NewGuid().ToString("N"));
         private readonly List<string> m_Dialogs = new List<string>();
-        private readonly HashSet<Form> m_Answered = new HashSet<Form>();
-        private readonly Timer m_Answerer = new Timer();
         private bool m_Accept = true;
         private System.Action<Form> m_BeforeAnswer = form => { };
 
         public EditorTests()
         {
-            Directory.CreateDirectory(m_Folder);
-            // The computer is a Predator, Getting Started does not show at start, and the active
-            // theme is a copy of the default theme.
-            Registry.LocalMachine.CreateSubKey(@"Software\Cyberel\Cyberel AlienFX").SetValue("Model", "Predator");
-            ApplicationSettings.ShowGettingStartedDialog = false;
-            Registry.CurrentUser.CreateSubKey(ActiveThemeKey).SetValue("Theme", CopyOfDefaultTheme("Active.ath"));
-            // Every main form reads the model's LEDs again into the shared data set.
-            ThemeManager.DSSystemLeds.Clear();
-
-            m_Answerer.Interval = 50;
-            m_Answerer.Tick += AnswerDialogs;
-            m_Answerer.Start();
-        }
-
-        public void Dispose()
-        {
-            m_Answerer.Dispose();
-            Directory.Delete(m_Folder, true);
+            // The active theme is a copy of the default theme.
+            SetActiveTheme(CopyOfDefaultTheme("Active.ath"));
         }
 
         #region Helpers
 
         /// <summary>
-        /// Answers each modal dialog with its own Ok/Yes (or Cancel/No) button and keeps its texts.
+        /// Answers each dialog with its own Ok/Yes (or Cancel/No) button and keeps its texts.
         /// </summary>
-        private void AnswerDialogs(object sender, EventArgs e)
+        protected override void Answer(Form form)
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-            {
-                if (!form.Modal || !(form is BaseDialogForm) || !m_Answered.Add(form))
-                    continue;
-                m_Dialogs.Add(form.GetType().Name + ": " + string.Join(" ", Texts(form)));
-                m_BeforeAnswer(form);
-                string button = m_Accept ? "AcceptButtonClick" : "CancelButtonClick";
-                typeof(BaseDialogForm).GetMethod(button, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-            }
-        }
-
-        private static IEnumerable<string> Texts(Control control)
-        {
-            return new[] { control.Text }.Concat(control.Controls.Cast<Control>().SelectMany(Texts));
-        }
-
-        private string CopyOfDefaultTheme(string name)
-        {
-            string file = Path.Combine(m_Folder, name);
-            File.Copy(Path.Combine(TestHelpers.BinFolder, "Themes", "Cyberel.ath"), file, true);
-            return file;
+            if (!(form is BaseDialogForm))
+                return;
+            m_Dialogs.Add(form.GetType().Name + ": " + string.Join(" ", Texts(form)));
+            m_BeforeAnswer(form);
+            string button = m_Accept ? "AcceptButtonClick" : "CancelButtonClick";
+            typeof(BaseDialogForm).GetMethod(button, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
         }
 
         /// <summary>
@@ -100,11 +64,6 @@ namespace AlienLights.Tests
         {
             Type[] types = arguments.Select(argument => argument.GetType()).ToArray();
             return typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, types, null).Invoke(form, arguments);
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static ToolStripMenuItem Menu(MainForm form, string command)

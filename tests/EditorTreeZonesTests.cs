@@ -22,50 +22,26 @@ namespace AlienLights.Tests
     /// The Editor's Advanced mode: the tree of visualizations, the applications and the zones,
     /// worked through the window's own buttons, with the dialogs they show answered as a user would.
     /// </summary>
-    public class EditorTreeZonesTests : IDisposable
+    public class EditorTreeZonesTests : EditorWindowTests
     {
-        private const string ActiveThemeKey = @"Software\Cyberel\Cyberel AlienFX\ActiveTheme";
-
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "EditorTreeZonesTests." + Guid.NewGuid().ToString("N"));
         private readonly List<string> m_Dialogs = new List<string>();
-        private readonly HashSet<Form> m_Answered = new HashSet<Form>();
-        private readonly Timer m_Answerer = new Timer();
         private Action<Form> m_Answer = Accept;
 
         public EditorTreeZonesTests()
         {
-            Directory.CreateDirectory(m_Folder);
-            Registry.LocalMachine.CreateSubKey(@"Software\Cyberel\Cyberel AlienFX").SetValue("Model", "Predator");
-            ApplicationSettings.ShowGettingStartedDialog = false;
-            string active = Path.Combine(m_Folder, "Active.ath");
-            File.Copy(Path.Combine(TestHelpers.BinFolder, "Themes", "Cyberel.ath"), active);
-            Registry.CurrentUser.CreateSubKey(ActiveThemeKey).SetValue("Theme", active);
-            ThemeManager.DSSystemLeds.Clear();
-
-            m_Answerer.Interval = 50;
-            m_Answerer.Tick += AnswerDialogs;
-            m_Answerer.Start();
-        }
-
-        public void Dispose()
-        {
-            m_Answerer.Dispose();
-            Directory.Delete(m_Folder, true);
+            SetActiveTheme(CopyOfDefaultTheme("Active.ath"));
         }
 
         #region Helpers
 
-        private void AnswerDialogs(object sender, EventArgs e)
+        protected override void Answer(Form form)
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-            {
-                if (!form.Modal || !(form is BaseDialogForm) || !m_Answered.Add(form))
-                    continue;
-                m_Dialogs.Add(form.GetType().Name + ": " + string.Join(" ", Texts(form)));
-                if (form is ChooseModeForm)
-                    Field<RadioButton>(form, "Advanced_radioButton").Checked = true;
-                m_Answer(form);
-            }
+            if (!(form is BaseDialogForm))
+                return;
+            m_Dialogs.Add(form.GetType().Name + ": " + string.Join(" ", Texts(form)));
+            if (form is ChooseModeForm)
+                Field<RadioButton>(form, "Advanced_radioButton").Checked = true;
+            m_Answer(form);
         }
 
         private static void Accept(Form form)
@@ -94,16 +70,6 @@ namespace AlienLights.Tests
                 if (form.Visible)
                     Invoke(form, typeof(BaseDialogForm), "CancelButtonClick");
             };
-        }
-
-        private static IEnumerable<string> Texts(Control control)
-        {
-            return new[] { control.Text }.Concat(control.Controls.Cast<Control>().SelectMany(Texts));
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(owner);
         }
 
         private static object Invoke(object owner, Type type, string method, params object[] arguments)
@@ -225,7 +191,7 @@ namespace AlienLights.Tests
                     Assert.True(theme.IsModified);
 
                     Field<ToolStripMenuItem>(form.MenuControl, "SaveTheme_Command").PerformClick();
-                    Registry.CurrentUser.CreateSubKey(ActiveThemeKey).SetValue("Theme", file);
+                    SetActiveTheme(file);
                     Assert.Equal("notepad.exe", new ControllerThemeManager().LookUpVisualization(EventType.Application, "NOTEPAD.EXE").ApplicationName);
 
                     Assert.False(theme.IsModified);
