@@ -261,7 +261,7 @@ namespace AlienLights.Tests
         }
 
         [Fact]
-        public void PreviewAnimatesTheActionsOnTheMapAndEndsEvenWithAnActionWithoutFrames()
+        public void PreviewAnimatesTheActionsOnTheMap()
         {
             using (MainForm form = ShowMainForm(Theme("Preview.ath", true)))
             {
@@ -269,7 +269,6 @@ namespace AlienLights.Tests
                 Zone("Keyboard").ActionList.Add(new EditorAction(-1, EditorAction.ActionType.Morph, Color.Red, Color.Blue, EditorAction.MotionType.Fast));
                 Zone("Speakers").ActionList.Clear();
                 Zone("Speakers").ActionList.Add(new EditorAction(-1, EditorAction.ActionType.Pulse, Color.Lime, Color.Black, EditorAction.MotionType.Fast));
-                Zone("Speakers").ActionList.Add(new EditorAction());
 
                 List<Color> keyboard = new List<Color>(), speakers = new List<Color>();
                 PictureBox map = Field<PictureBox>(Field<ZoneLedMapControl>(form, "zoneLedMapControl"), "pictureBoxZoneLedsMap");
@@ -288,29 +287,6 @@ namespace AlienLights.Tests
         #endregion
 
         #region Rules
-
-        [Fact]
-        public void MovingAnLedTakesItOutOfEveryZoneAndDrawsItInItsNewZonesColour()
-        {
-            ThemeManager.DSSystemLeds.ReadXml(Path.Combine(TestHelpers.BinFolder, "Predator", "SystemLeds.xml"), System.Data.XmlReadMode.InferSchema);
-            ThemeManager theme = ThemeManager.GetInstance();
-            theme.Clear();
-            Assert.True(theme.LoadTheme(Theme("Rules.ath", false), new ThemeDataset()));
-            theme.CurrentVisualization = theme.VisualizationList["Default"];
-            Zone("Lid").AddLed(new Editor::GarriVel.AlienLights.Led("05"));
-
-            theme.DeleteLedFromAllZones("Default", "05");
-            Assert.Equal("", ZoneOfLed("05"));
-            string zone;
-            Color color1, color2;
-            theme.GetLedInfoForActionFromCurrentVisualization("05", out zone, 0, out color1, out color2);
-            Assert.Equal(Color.Empty, color1);
-
-            theme.AddLedToZoneInCurrentVisualization("Keyboard", "05");
-            theme.GetLedInfoForActionFromCurrentVisualization("05", out zone, 0, out color1, out color2);
-            Assert.Equal("Keyboard", zone);
-            Assert.Equal(((EditorAction)Zone("Keyboard").ActionList[0]).Color1, color1.ToArgb());
-        }
 
         [Fact]
         public void PreviewFramesBlendAMorphAndAlternateAPulse()

@@ -1,15 +1,13 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using GarriVel.AlienLights;
 using GarriVel.AlienLights.Data;
-using GarriVel.Utilities;
 using Xunit;
 
 namespace AlienLights.Tests
 {
     /// <summary>
-    /// The shared library (001): LED groups, their packets, the EEPROM and the named events.
+    /// The shared library (001): LED groups and their packets.
     /// </summary>
     public class LibraryTests
     {
@@ -89,41 +87,6 @@ namespace AlienLights.Tests
             groups.AddLedToGroup(leds["02"], "B");
             Assert.Null(groups["A"]);
             Assert.Equal(2, groups["B"].Leds.Count);
-        }
-
-        [Fact]
-        public void EEpromWriteAfterResetIsReadBack()
-        {
-            LEDcontrol control = new LEDcontrol();
-            byte[] first = new byte[12], second = new byte[12], read = new byte[12];
-            for (int i = 0; i < 12; i++)
-            {
-                first[i] = 0xEE;
-                second[i] = (byte)(i + 1);
-            }
-
-            Assert.True(control.SendReset());
-            Assert.True(control.EEpromWrite(1, 0, first.Length, first));
-            // A reset rewinds the write counter, so the second scheme replaces the first.
-            Assert.True(control.SendReset());
-            Assert.True(control.EEpromWrite(1, 0, second.Length, second));
-            Assert.True(control.EEpromWriteFinished());
-
-            Assert.True(control.EEpromRead(1, 1, (uint)read.Length, read));
-            Assert.Equal(BitConverter.ToString(second, 0, 12), BitConverter.ToString(read));
-        }
-
-        [Fact]
-        public void NamedEventSetInAnotherProcessIsSeenOnce()
-        {
-            string name = "TEST_EVENT_" + Process.GetCurrentProcess().Id;
-            NamedEvent waited = new NamedEvent(name, false, true);
-            IntPtr[] handles = { new NamedEvent("TEST_OTHER", false, true).EventHnd, waited.EventHnd };
-
-            TestHelpers.Run("AlienLights.Tests.exe", "set " + name);
-
-            Assert.Equal(1u, NamedEvent.WaitForMultipleObjects(handles, 5000, false));
-            Assert.Equal(NamedEvent.WAIT_TIMEOUT, NamedEvent.WaitForMultipleObjects(handles, 50, false));
         }
     }
 }

@@ -547,15 +547,14 @@ namespace GarriVel.AlienLights
                 }
                 if (currentActionZone.ProcessNextTime)
                 {
-                    // get color in current time; an action without frames shows none and is passed
+                    // get color in current time
                     int counterCurrentFrame = action.PreviewFrames - currentActionZone.CountPreview;
-                    if (currentActionZone.CountPreview > 0)
-                        zoneColorList.Add(new ZoneColor(currentActionZone.ZoneName, currentActionZone.CurrentAction.GetColorInCurrentTime(counterCurrentFrame)));
+                    zoneColorList.Add(new ZoneColor(currentActionZone.ZoneName, currentActionZone.CurrentAction.GetColorInCurrentTime(counterCurrentFrame)));
                     currentActionZone.CountPreview--;
                     // When the countdown reaches zero, the zone moves on to its next action. After
                     // its last action it is queued for removal, so the preview ends once every
                     // zone has run through its actions.
-                    if (currentActionZone.CountPreview <= 0)
+                    if (currentActionZone.CountPreview == 0)
                     {
                         // Loop
                         if (_ThemeManager.CurrentVisualization.ZoneList[currentActionZone.ZoneName].ActionList.Count == currentActionZone.Index + 1)

@@ -8,10 +8,8 @@
  */
 #include <X11/Xlib.h>
 #include <X11/Xatom.h>
-#include <errno.h>
 #include <stdlib.h>
 #include <string.h>
-#include <sys/stat.h>
 #include <unistd.h>
 
 #define WM_NCLBUTTONDOWN 0xA1
@@ -134,26 +132,13 @@ void *SetCursor(void *hCursor)
 	return (void *)previous;
 }
 
-static int make_folders(char *path)
-{
-	char *slash;
-	for (slash = strchr(path + 1, '/'); slash; slash = strchr(slash + 1, '/')) {
-		*slash = '\0';
-		if (mkdir(path, 0755) != 0 && errno != EEXIST) {
-			*slash = '/';
-			return 0;
-		}
-		*slash = '/';
-	}
-	return mkdir(path, 0755) == 0 || errno == EEXIST;
-}
-
 /* The all-users programs folder is $ProgramData (or $ALLUSERSPROFILE)/Microsoft/Windows/Start
    Menu/Programs, as on Windows; without either variable there is none. The buffer holds 260 chars. */
 int SHGetSpecialFolderPath(void *hwndOwner, char *path, int nFolder, int fCreate)
 {
 	const char *base = getenv("ProgramData");
 	(void)hwndOwner;
+	(void)fCreate;
 	path[0] = '\0';
 	if (base == NULL)
 		base = getenv("ALLUSERSPROFILE");
@@ -161,10 +146,6 @@ int SHGetSpecialFolderPath(void *hwndOwner, char *path, int nFolder, int fCreate
 		return 0;
 	strcpy(path, base);
 	strcat(path, "/Microsoft/Windows/Start Menu/Programs");
-	if (fCreate && !make_folders(path)) {
-		path[0] = '\0';
-		return 0;
-	}
 	if (access(path, F_OK) != 0) {
 		path[0] = '\0';
 		return 0;

@@ -84,8 +84,8 @@ namespace GarriVel.AlienLights.CustomAutoScrollPanel
         }
 
         /// <summary>
-        /// The farthest horizontal position: the content width beyond the visible width. A value
-        /// set here is only a lower bound.
+        /// The farthest horizontal position: the content width beyond the visible width, and
+        /// never less than the minimum. A value set here is ignored.
         /// </summary>
         public int AutoScrollHorizontalMaximum
         {

@@ -100,9 +100,9 @@ namespace GarriVel.Utilities
         }
 
         /// <summary>
-        /// Waits until one of the events (or all of them, with waitAll) is signalled.
+        /// Waits until one of the events is signalled.
         /// </summary>
-        /// <returns>The index of the signalled handle (0 when all were waited for), or WAIT_TIMEOUT.</returns>
+        /// <returns>The index of the signalled handle, or WAIT_TIMEOUT.</returns>
         public static uint WaitForMultipleObjects(IntPtr[] handles, int milliseconds, bool waitAll)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
@@ -113,21 +113,9 @@ namespace GarriVel.Utilities
                     for (int i = 0; i < handles.Length; i++)
                         OpenEvents.TryGetValue(handles[i], out events[i]);
 
-                if (waitAll)
-                {
-                    if (Array.TrueForAll(events, e => e != null && File.Exists(e.MarkerFile)))
-                    {
-                        foreach (NamedEvent e in events)
-                            e.TryConsume();
-                        return 0;
-                    }
-                }
-                else
-                {
-                    for (int i = 0; i < events.Length; i++)
-                        if (events[i] != null && events[i].TryConsume())
-                            return (uint)i;
-                }
+                for (int i = 0; i < events.Length; i++)
+                    if (events[i] != null && events[i].TryConsume())
+                        return (uint)i;
                 Thread.Sleep(5);
             }
             while (DateTime.Now < end);
