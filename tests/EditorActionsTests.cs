@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Editor::GarriVel.AlienLights;
+using Editor::GarriVel.AlienLights.CustomAutoScrollPanel;
 using GarriVel.AlienLights.Data;
 using Microsoft.Win32;
 using Xunit;
@@ -213,12 +214,19 @@ namespace AlienLights.Tests
                 Raise(Field<ArrayList>(ZoneRow(form, "Logo"), "_ActionButtons").Cast<Control>().ElementAt(1), "OnDoubleClick", EventArgs.Empty);
                 Assert.Equal("SetColor NoMotion " + yellow.ToArgb() + " " + Color.Black.ToArgb(), actions(1));
 
-                // Another zone is chosen, then the pulse of Logo is clicked and removed.
+                // Another zone is chosen, then the pulse of Logo is clicked and removed, with the
+                // panels scrolled down: the rows stay where they were.
                 Click(ZoneRow(form, "Keyboard")._ZoneButton);
                 Click(Field<ArrayList>(ZoneRow(form, "Logo"), "_ActionButtons").Cast<Control>().ElementAt(2));
+                ZonesActionsControl panels = Field<ZonesActionsControl>(form, "zonesActionsControl");
+                Field<ScrollablePanel>(panels, "Actions_panel").performScrollVertical(new ScrollEventArgs(ScrollEventType.Last, 0));
+                Func<string> rows = () => string.Join(" ", Field<ArrayList>(panels, "_ZonesList").Cast<ZoneActions>().Select(row => row._ZoneButton.Top + "/" + Field<ArrayList>(row, "_ActionButtons").Cast<Control>().First().Top));
+                string scrolled = rows();
                 ClickZonesActionsButton(form, "RemoveAction_imageButtonControl");
                 Assert.Equal(2, Zone("Logo").ActionList.Count);
                 Assert.Single(Zone("Keyboard").ActionList);
+                Assert.Equal(scrolled, rows());
+                Assert.True(Field<ScrollablePanel>(panels, "Zones_panel").AutoScrollVPos > 0);
 
                 // The Loop box of Lid changes Lid only.
                 Click(Field<Control>(ZoneRow(form, "Lid"), "_LoopCheckBox"));

@@ -26,6 +26,7 @@ namespace AlienLights.Tests
         private readonly List<string> m_Dialogs = new List<string>();
         private bool m_Accept = true;
         private System.Action<Form> m_BeforeAnswer = form => { };
+        private System.Action<Form> m_FileDialog = form => { };
 
         public EditorTests()
         {
@@ -41,7 +42,10 @@ namespace AlienLights.Tests
         protected override void Answer(Form form)
         {
             if (!(form is BaseDialogForm))
+            {
+                m_FileDialog(form);
                 return;
+            }
             m_Dialogs.Add(form.GetType().Name + ": " + string.Join(" ", Texts(form)));
             m_BeforeAnswer(form);
             string button = m_Accept ? "AcceptButtonClick" : "CancelButtonClick";
@@ -321,6 +325,30 @@ namespace AlienLights.Tests
             Assert.Equal(before, File.ReadAllText(file));
             Assert.Contains(m_Dialogs, dialog => dialog.Contains("You will not be able to edit the theme."));
             Assert.Contains(m_Dialogs, dialog => dialog.Contains("The theme model is not compatible with this computer."));
+        }
+
+        [Fact]
+        public void OpeningAFileThatIsNotAThemeLeavesTheWindowAsClosingDoes()
+        {
+            string file = Path.Combine(m_Folder, "Notes.ath");
+            File.WriteAllText(file, "not a theme");
+            // The file dialog: its file name box takes the path, then Open.
+            m_FileDialog = dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().Single(box => box.Text == "").Text = file;
+                dialog.Controls.OfType<Button>().Single(button => button.Text == "Open").PerformClick();
+            };
+
+            using (MainForm form = ShowMainForm())
+            {
+                string closedTitle = form.Text.Replace(" - " + ThemeManager.GetInstance().ThemeName, "");
+                Menu(form, "OpenTheme_Command").PerformClick();
+
+                Assert.True(ThemeManager.GetInstance().Empty);
+                Assert.Equal(closedTitle, form.Text);
+                Assert.False(Menu(form, "SaveTheme_Command").Enabled);
+                Assert.False(Menu(form, "Apply_Command").Enabled);
+            }
         }
 
         #endregion

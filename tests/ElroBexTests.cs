@@ -218,9 +218,8 @@ namespace AlienLights.Tests
         public void FactoryInstallationUpgradesStoresTheModelAndCloses()
         {
             Rom("FW_106.ROM", 16);
-            RegistryKey maker = Registry.CurrentUser.CreateSubKey(@"Software\Cyberel");
-            foreach (string name in maker.GetSubKeyNames())
-                maker.OpenSubKey(name, true).DeleteValue("Model", false);
+            RegistryKey settings = Registry.LocalMachine.CreateSubKey(@"Software\Cyberel\Cyberel AlienFX");
+            settings.DeleteValue("Model", false);
             Operator user = new Operator();
             user.Steps.Enqueue(Activate);
 
@@ -230,7 +229,8 @@ namespace AlienLights.Tests
             AssertUpgraded(deviceLog);
             // The code of "Hunter" in Models.xml, "HU", written at the model's location after the reboot.
             Assert.Contains("> 00-08-03-00-00-00-00-00-00\n> 00-48-55-00-00-00-00-00-00\n> 00-09-", deviceLog.Substring(deviceLog.IndexOf(Reboot)));
-            Assert.Contains("Hunter", maker.GetSubKeyNames().Select(name => maker.OpenSubKey(name).GetValue("Model")));
+            // Stored where the tester and the Editor read it.
+            Assert.Equal("Hunter", settings.GetValue("Model"));
         }
 
         [Fact]
@@ -269,9 +269,11 @@ namespace AlienLights.Tests
             Operator user = new Operator();
             user.Answers.Enqueue("OK");
             user.Answers.Enqueue("No");
+            bool red = false;
             user.Steps.Enqueue(dlg =>
             {
                 Click(dlg, "FirmwareUpdate_button");
+                red = Control(dlg, "LedsInRed_button").Enabled;
                 roms.ForEach(File.Delete);
                 Rom("FW_104.ROM", 16);
                 Click(dlg, "ResetTester_button");
@@ -284,6 +286,8 @@ namespace AlienLights.Tests
             Assert.Equal(2, user.Messages.Count);
             Assert.Contains("already has the firmware version", user.Messages[0]);
             Assert.Contains("is older than", user.Messages[1]);
+            // Nothing to upgrade: the colour tests can go on.
+            Assert.True(red);
             Assert.DoesNotContain("> 00-08-", Log());
         }
 

@@ -10,7 +10,7 @@ namespace AlienLights.Tests
         static void Main(string[] args)
         {
             if (args.Length == 2 && args[0] == "set")
-                new NamedEvent(args[1], true, false).Set();
+                new NamedEvent(args[1], false, false).Set();
         }
     }
 }

@@ -662,9 +662,13 @@ namespace GarriVel.AlienLights
             if (frmOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
                 // The current theme is closed only after a file is chosen. If the close is
-                // refused, the new file is not opened.
-                if (CloseCurrentTheme())
-                    OpenTheme(frmOpenFileDialog.FileName);
+                // refused, the new file is not opened. A file that is not a theme leaves the
+                // window as closing the theme does.
+                if (CloseCurrentTheme() && !OpenTheme(frmOpenFileDialog.FileName))
+                {
+                    ChangeTitle(LocalizationManager.GetString("EditorName", "Cyberel AlienFX Editor"));
+                    UpdateEnable();
+                }
             }
         }
 

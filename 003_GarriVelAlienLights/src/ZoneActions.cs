@@ -184,20 +184,24 @@ namespace GarriVel.AlienLights
 		}
 
 		/// <summary>
-		/// Moves the row so that its top left corner is at the point.
+		/// Moves the row so that its top left corner is at the point of the panels' content,
+		/// however far they are scrolled.
 		/// </summary>
 		public void Relocate(Point topLeft)
 		{
 			_Location = topLeft;
-			_ZoneButton.Location = new Point(topLeft.X + 2, topLeft.Y + (ROW_HEIGHT - _ZoneButton.Height) / 2);
-			_LoopCheckBox.Location = new Point(_ZoneButton.Right + 8, topLeft.Y + 6);
+			// A control's location counts from the visible corner of its panel.
+			Point zones = topLeft + new Size(_ZonesPanel.AutoScrollPosition);
+			Point actions = new Point(_ActionsPanel.AutoScrollPosition.X, topLeft.Y + _ActionsPanel.AutoScrollPosition.Y);
+			_ZoneButton.Location = new Point(zones.X + 2, zones.Y + (ROW_HEIGHT - _ZoneButton.Height) / 2);
+			_LoopCheckBox.Location = new Point(_ZoneButton.Right + 8, zones.Y + 6);
 			_LoopLabel.Location = new Point(_ZoneButton.Right + 2, _LoopCheckBox.Bottom + 2);
-			_ActionsRow.Bounds = new Rectangle(0, topLeft.Y, 1, GetHeight() + SystemInformation.HorizontalScrollBarHeight);
+			_ActionsRow.Bounds = new Rectangle(actions.X, actions.Y, 1, GetHeight() + SystemInformation.HorizontalScrollBarHeight);
 			for (int i = 0; i < _ActionButtons.Count; i++)
 			{
 				ImageButtonAction button = (ImageButtonAction)_ActionButtons[i];
-				button.Location = new Point(ACTION_SPACE + (i % ACTIONS_PER_ROW) * (button.Width + ACTION_SPACE),
-					topLeft.Y + (i / ACTIONS_PER_ROW) * ROW_HEIGHT + (ROW_HEIGHT - button.Height) / 2);
+				button.Location = new Point(actions.X + ACTION_SPACE + (i % ACTIONS_PER_ROW) * (button.Width + ACTION_SPACE),
+					actions.Y + (i / ACTIONS_PER_ROW) * ROW_HEIGHT + (ROW_HEIGHT - button.Height) / 2);
 			}
 		}
 

@@ -907,8 +907,12 @@ namespace ElroBex
 			bool success = false;
 			// Having nothing to upgrade counts as success. This check runs before the
 			// EnableUpgrade test, so the same-version message can appear even with upgrading
-			// disabled.
-			if( NeedToUpgrade() == false ) return true;
+			// disabled. The colour tests are enabled, so the tests can go on.
+			if( NeedToUpgrade() == false )
+			{
+				LedsInRed_button.Enabled = true;
+				return true;
+			}
 
 			//similar to a semaphore
 			if( _workingOnFirmware )

@@ -193,18 +193,18 @@ namespace GarriVel.AlienLights
 
         static bool RegistryUpdateModel(string modelName)
         {
-            RegistryKey regKey = Registry.CurrentUser.OpenSubKey("Software\\Cyberel\\Cyberel AlienFX", true);
+            RegistryKey regKey = Registry.LocalMachine.OpenSubKey("Software\\Cyberel\\Cyberel AlienFX", true);
 
             if (regKey == null)
             {
                 string parentKey = "Cyberel\\Cyberel AlienFX";
 
                 // create parent key
-                regKey = Registry.CurrentUser.OpenSubKey("Software", true);
+                regKey = Registry.LocalMachine.OpenSubKey("Software", true);
                 regKey.CreateSubKey(parentKey);
 
                 // create settings keys
-                regKey = Registry.CurrentUser.OpenSubKey("Software" + "\\" + parentKey, true);
+                regKey = Registry.LocalMachine.OpenSubKey("Software" + "\\" + parentKey, true);
 
                 if (regKey == null) return false;
             }
