@@ -250,7 +250,8 @@ namespace AlienLights.Tests
             using (MainForm form = ShowMainForm(Theme("Palette.ath", false)))
             {
                 ZoneControl zones = Field<ZoneControl>(form, "zoneControl");
-                ColorPanel[,] palette = Field<ColorPanel[,]>(Field<BasicColorPicker>(form, "BasicColorPickerControl"), "_colorPanels");
+                BasicColorPicker picker = Field<BasicColorPicker>(form, "BasicColorPickerControl");
+                ColorPanel[,] palette = Field<ColorPanel[,]>(picker, "_colorPanels");
                 zones.SetActiveZone("Speakers");
 
                 Click(palette[0, 3]);
@@ -264,6 +265,12 @@ namespace AlienLights.Tests
                 Click(palette[1, 0]);
                 foreach (Zone zone in ThemeManager.GetInstance().CurrentVisualization.ZoneList)
                     Assert.Equal(palette[1, 0].ColorAssociated.ToArgb(), ((EditorAction)zone.ActionList[0]).Color1);
+
+                // A click on the selector frame applies its colour once.
+                int applied = 0;
+                picker.ApplySelectedColor += (sender, e) => applied++;
+                Click(Field<Panel>(picker, "Selector_panel"));
+                Assert.Equal(1, applied);
                 ThemeManager.GetInstance().IsModified = false;
             }
         }

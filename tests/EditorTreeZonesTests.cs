@@ -165,14 +165,17 @@ namespace AlienLights.Tests
             string exe = Path.Combine(m_Folder, "notepad.exe");
             File.WriteAllText(exe, "");
             WriteShortcut(Path.Combine(programs, "Accessories", "Notepad.lnk"), exe);
+            // Each folder holds a subfolder named as the other: each stays in its own place.
+            WriteShortcut(Path.Combine(programs, "Accessories", "Games", "Chess.lnk"), exe);
+            WriteShortcut(Path.Combine(programs, "Games", "Accessories", "Solitaire.lnk"), exe);
             Environment.SetEnvironmentVariable("ProgramData", Path.Combine(m_Folder, "ProgramData"));
             m_Answer = form =>
             {
                 if (form is ApplicationsBrowserForm)
                 {
                     TreeView applications = Field<TreeView>(form, "Applications_treeView");
-                    Assert.Equal("Accessories: Notepad", TreeText(applications));
-                    applications.SelectedNode = applications.Nodes[0].Nodes[0];
+                    Assert.Equal("Accessories: Games, Notepad | Games: Accessories", TreeText(applications));
+                    applications.SelectedNode = applications.Nodes[0].Nodes[1];
                 }
                 Accept(form);
             };

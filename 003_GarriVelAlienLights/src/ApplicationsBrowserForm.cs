@@ -236,13 +236,15 @@ namespace GarriVel.AlienLights
 			//Filters, initial directories, etc.
 			dlg.DefaultExt = ".exe";
 			dlg.Filter = "exe(*.exe)|*.exe";
-			// The dialog's FileName is stored even when it is cancelled; callers use it only when
-			// this returns true.
+			// The dialog's FileName is stored even when it is cancelled (then it is empty), so
+			// Accept is enabled again only for a chosen file.
 			dlg.InitialDirectory=Environment.GetEnvironmentVariable("ProgramFiles");
 			//Show dialog and obtain result
 			DialogResult result = dlg.ShowDialog();
 			//Get the selected file
 			_FileName = dlg.FileName;
+			dlg.Dispose();
+			Accept_imageButtonControl.Enabled =(_FileName !=string.Empty);
 			//Return true is OK
 			return result == DialogResult.OK;
 		}
@@ -327,13 +329,19 @@ namespace GarriVel.AlienLights
 			string target=lnk.Target;
 			//If it's an installer link, skip
 			if (target.ToLower().IndexOf(@"\Installer\{".ToLower())>0)
+			{
+				lnk.Dispose();
 				return;
+			}
 
 			//Check the target exists
 			if(!System.IO.File.Exists(target) ||
 				System.IO.Path.GetExtension(target)!=".exe" ||
 				lnk.Arguments !=string.Empty)
+			{
+				lnk.Dispose();
 				return;
+			}
 		
 			//Nodo
 			Icon i = lnk.SmallIcon;
@@ -377,7 +385,7 @@ namespace GarriVel.AlienLights
 			//Folder name
 			string fName = System.IO.Path.GetFileName(folderName);
 			//Nodo
-			TreeNode newNode = ContainsNode(null, fName,false);
+			TreeNode newNode = ContainsNode(node, fName,false);
 			//if esta en el nodo, retornarlo
 			if(newNode!=null)
 				return newNode;

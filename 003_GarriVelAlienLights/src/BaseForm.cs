@@ -251,14 +251,16 @@ namespace GarriVel.AlienLights
 		protected static Region CreateFormRegion(BaseForm frm)
 		{
 			GraphicsPath path = new GraphicsPath();
-			path.AddPath(CalculateGraphicsPath((Bitmap)frm.LeftTopBar_pictureBox.Image, frm.LeftTopBar_pictureBox.Location), false);
-			path.AddPath(CalculateGraphicsPath(frm.CenterTopBar_panel.Location, frm.CenterTopBar_panel.Size), true);
-			path.AddPath(CalculateGraphicsPath((Bitmap)frm.RightTopBar_pictureBox.Image, frm.RightTopBar_pictureBox.Location), true);
+			using (GraphicsPath part = CalculateGraphicsPath((Bitmap)frm.LeftTopBar_pictureBox.Image, frm.LeftTopBar_pictureBox.Location)) path.AddPath(part, false);
+			using (GraphicsPath part = CalculateGraphicsPath(frm.CenterTopBar_panel.Location, frm.CenterTopBar_panel.Size)) path.AddPath(part, true);
+			using (GraphicsPath part = CalculateGraphicsPath((Bitmap)frm.RightTopBar_pictureBox.Image, frm.RightTopBar_pictureBox.Location)) path.AddPath(part, true);
 			// Example: a 384x280 form with a 22 pixel cap gives a body rectangle of 384x258
 			// starting at y 22.
 			Rectangle MainRectangle = new Rectangle(0, frm.LeftTopBar_pictureBox.Height, frm.Width, frm.Height - frm.LeftTopBar_pictureBox.Height);
-			path.AddPath(CalculateGraphicsPath(MainRectangle.Location, MainRectangle.Size), true);
-			return new Region(path);
+			using (GraphicsPath part = CalculateGraphicsPath(MainRectangle.Location, MainRectangle.Size)) path.AddPath(part, true);
+			Region region = new Region(path);
+			path.Dispose();
+			return region;
 		}
 		/// <summary>
 		/// Builds a path from one-pixel-high rectangles, one per run of fully opaque pixels in each

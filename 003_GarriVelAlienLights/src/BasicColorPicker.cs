@@ -98,8 +98,6 @@ namespace GarriVel.AlienLights
 			this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.DoubleBuffer, true);//to avoid flickering
 
 			InitializeComponent();
-			// Load calls this again, adding a second set of 24 panels on top of the first;
-			// _colorPanels then holds the later set.
 			SetInitialsSettings();			
 		}
 
@@ -201,7 +199,6 @@ namespace GarriVel.AlienLights
 
 		private void BasicColorPicker_Load(object sender, System.EventArgs e)
 		{
-			SetInitialsSettings();
 			string imgName = "Colors";
 			Image background = LocalizationManager.GetImage(imgName);
 

@@ -38,9 +38,12 @@ namespace GarriVel.AlienLights
          set 
          {
             _NormalImg = value;
-            // Resizes the control to the image, so a null value throws here.
-            this.Width = _NormalImg.Width;
-            this.Height = _NormalImg.Height;
+            // Resizes the control to the image; a null value keeps the size.
+            if (_NormalImg != null)
+            {
+               this.Width = _NormalImg.Width;
+               this.Height = _NormalImg.Height;
+            }
             this.Invalidate();
          }
       }
@@ -187,7 +190,7 @@ namespace GarriVel.AlienLights
          this.SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.DoubleBuffer, true);
          // Moves the designer-loaded background image into the normal image, and so resizes the
          // control to it. The background is then cleared so it is not drawn twice. If no
-         // background image was loaded, the NormalImage setter receives null.
+         // background image was loaded, the NormalImage setter receives null and the size stays.
          NormalImage             = this.BackgroundImage;
          this.BackgroundImage    = null;
          this.BackColor = Color.Transparent;
@@ -302,11 +305,14 @@ namespace GarriVel.AlienLights
 				            GraphicsUnit.Pixel);
 
 		      e.Graphics.DrawImage(bmp, this.ClientRectangle);
+		      g.Dispose();
+		      bmp.Dispose();
 	      }
 	      else
 	      {
          Brush b = new SolidBrush(this.Parent.BackColor);
 		      e.Graphics.FillRectangle(b, this.ClientRectangle);
+		      b.Dispose();
 	      }
          // Only one state image is drawn, in priority order: disabled, pressed, selected, hover,
          // normal.
@@ -328,7 +334,8 @@ namespace GarriVel.AlienLights
          int offsetX = (int)((this.Width  - txtSize.Width)  / 2.0f);
          int offsetY = (int)((this.Height - txtSize.Height) / 2.0f) + _OffsetY;
          Color drawingColor = (this.Enabled ? ForeColor : DisabledColor);
-         e.Graphics.DrawString(_Text, Font, new SolidBrush(drawingColor), offsetX, offsetY);
+         using (Brush textBrush = new SolidBrush(drawingColor))
+            e.Graphics.DrawString(_Text, Font, textBrush, offsetX, offsetY);
       }
 
       #region Mouse Events
@@ -395,12 +402,13 @@ namespace GarriVel.AlienLights
       {
          if (e.Button == MouseButtons.Left)
          {
+            bool pressed = _Pressed;
             _Pressed = false;
-            // Click events are raised only for the left button. By then the pressed state has
-            // already been cleared, so the argument always carries false.
+            // Click events are raised only for the left button. The pressed state is cleared
+            // first, so the argument carries the state the button had before.
             if (ButtonClick != null)
             {
-               ButtonClickEventArg ev = new ButtonClickEventArg(_Pressed);
+               ButtonClickEventArg ev = new ButtonClickEventArg(pressed);
                ButtonClick(this, ev);
             }
          }

@@ -120,11 +120,14 @@ namespace GarriVel.AlienLights
 				            GraphicsUnit.Pixel);
 
 		      e.Graphics.DrawImage(bmp, this.ClientRectangle);
+		      g.Dispose();
+		      bmp.Dispose();
 	      }
 	      else
 	      {
          Brush b = new SolidBrush(this.Parent.BackColor);
 		      e.Graphics.FillRectangle(b, this.ClientRectangle);
+		      b.Dispose();
 	      }
          // Only one state image is drawn, in priority order: pressed, then selected, then hover,
          // then normal.
@@ -155,6 +158,7 @@ namespace GarriVel.AlienLights
             ImageAttributes imgAttributes = new ImageAttributes();
             imgAttributes.SetColorMatrix(colorMatrix);
             e.Graphics.DrawImage(_MaskImage, ClientRectangle, 0, 0, _MaskImage.Width, _MaskImage.Height, GraphicsUnit.Pixel, imgAttributes);
+            imgAttributes.Dispose();
          }
          Font fnt = this.Font;
          // With a mask, the label is centered in the left 96 pixels. Without one, it is centered
@@ -169,7 +173,8 @@ namespace GarriVel.AlienLights
          // the button edge.
          int imgPosX = (int)((imgZone  - txtSize.Width) / 2);
          int imgPosY = (int)((this.Height - txtSize.Height) / 2);
-         e.Graphics.DrawString(text, fnt, new SolidBrush(Color.Black), imgPosX, imgPosY);
+         using (Brush textBrush = new SolidBrush(Color.Black))
+            e.Graphics.DrawString(text, fnt, textBrush, imgPosX, imgPosY);
       }
       /// <summary>
       /// Runs the base handling (focus, press, select and repaint) before announcing to all

@@ -25,10 +25,12 @@ namespace GarriVel.AlienLights
 			set
 			{
 				_NormalImage = value;
-				// Setting the normal image resizes the control to that image, so it must not be
-				// set to null.
-				Width = _NormalImage.Width; 
-				Height = _NormalImage.Height; 
+				// Setting the normal image resizes the control to that image; null keeps the size.
+				if(_NormalImage != null)
+				{
+					Width = _NormalImage.Width; 
+					Height = _NormalImage.Height; 
+				}
 				Invalidate();
 			}
 		}
@@ -95,11 +97,14 @@ namespace GarriVel.AlienLights
 				Graphics g = Graphics.FromImage(bmp);
 				g.DrawImage(this.Parent.BackgroundImage, this.ClientRectangle, this.Location.X , this.Location.Y , this.ClientRectangle.Width , this.ClientRectangle.Height  , GraphicsUnit.Pixel); 
 				e.Graphics.DrawImage(bmp, this.ClientRectangle); 
+				g.Dispose();
+				bmp.Dispose();
 			}
 			else
 			{
 				Brush backBrush = new SolidBrush(Parent.BackColor); 
 				e.Graphics.FillRectangle(backBrush, ClientRectangle); 
+				backBrush.Dispose();
 			}
 
 			Image img = this.Checked ? _CheckedImage : _NormalImage; 

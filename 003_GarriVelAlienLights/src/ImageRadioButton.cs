@@ -19,10 +19,14 @@ namespace GarriVel.AlienLights
             get { return _NormalImage; }
             set
             {
-                // Setting the normal image resizes the control to that image's size.
+                // Setting the normal image resizes the control to that image's size; null keeps
+                // the size.
                 _NormalImage = value;
-                this.Width = _NormalImage.Width;
-                this.Height = _NormalImage.Height;
+                if (_NormalImage != null)
+                {
+                    this.Width = _NormalImage.Width;
+                    this.Height = _NormalImage.Height;
+                }
                 this.Invalidate();
             }
         }
@@ -74,6 +78,8 @@ namespace GarriVel.AlienLights
                 bGraphics.DrawImage(this.Parent.BackgroundImage, this.ClientRectangle, this.Location.X, this.Location.Y, this.ClientRectangle.Width, this.ClientRectangle.Height, GraphicsUnit.Pixel);
 
                 e.Graphics.DrawImage(bg, this.ClientRectangle);
+                bGraphics.Dispose();
+                bg.Dispose();
             }
             else
             {
@@ -81,6 +87,7 @@ namespace GarriVel.AlienLights
                 // instead.
                 SolidBrush brush = new SolidBrush(this.Parent.BackColor);
                 e.Graphics.FillRectangle(brush, this.ClientRectangle);
+                brush.Dispose();
             }
 
             Image img = (this.Checked) ? _CheckedImage : _NormalImage;

@@ -21,10 +21,11 @@ namespace GarriVel.AlienLights
          set 
          { 
             _MaskImage = value; 
-            // Clears only the masks and leaves the colors alone. The two lists line up only if
-            // Color is set as well.
+            // Keeps only this mask, tinted by the current Color, so the two lists line up.
             _MaskImageList.Clear();
             _MaskImageList.Add(_MaskImage);
+            _ColorList.Clear();
+            _ColorList.Add(_Color);
             this.Invalidate();
          }
          get {return _MaskImage;}
@@ -82,8 +83,7 @@ namespace GarriVel.AlienLights
 
      
       /// <summary>
-      /// This constructor stores the mask and color in fields only, and leaves both lists empty.
-      /// The masks drawn by this class's OnPaint are therefore only those added later.
+      /// This constructor makes the given mask, when found, the one mask, tinted by the color.
       /// </summary>
       public MaskImageButton(
                             Control  parent, 
@@ -103,10 +103,9 @@ namespace GarriVel.AlienLights
 
          System.Reflection.Assembly exe = this.GetType().Assembly;
          Stream imgStream = exe.GetManifestResourceStream(this.GetType(), maskImg);
-         imgStream = exe.GetManifestResourceStream(this.GetType(), maskImg);
          if (imgStream != null)
-            _MaskImage = System.Drawing.Image.FromStream(imgStream);         
-         _Color = clr;
+            MaskImage = System.Drawing.Image.FromStream(imgStream);         
+         Color = clr;
       }
 
       /// <summary>
@@ -159,6 +158,7 @@ namespace GarriVel.AlienLights
             imgAttributes.SetColorMatrix(colorMatrix);    
             Image img = (Image)_MaskImageList[i];
 	         e.Graphics.DrawImage(img, this.ClientRectangle, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, imgAttributes);
+            imgAttributes.Dispose();
          }
       }
 
