@@ -1,13 +1,20 @@
+extern alias Editor;
+extern alias ElroBex;
+
 using System;
 using System.Drawing;
+using System.IO;
 using GarriVel.AlienLights;
 using GarriVel.AlienLights.Data;
 using Xunit;
+using EditorLEDcontrol = Editor::GarriVel.AlienLights.LEDcontrol;
+using TesterLEDcontrol = ElroBex::GarriVel.AlienLights.LEDcontrol;
 
 namespace AlienLights.Tests
 {
     /// <summary>
-    /// The shared library (001): LED groups and their packets.
+    /// The shared library (001): LED groups and their packets, and its LEDcontrol with the Editor's
+    /// and the tester's copies of it, against the device stand-in.
     /// </summary>
     public class LibraryTests
     {
@@ -87,6 +94,50 @@ namespace AlienLights.Tests
             groups.AddLedToGroup(leds["02"], "B");
             Assert.Null(groups["A"]);
             Assert.Equal(2, groups["B"].Leds.Count);
+        }
+
+        [Fact]
+        public void SendModelSendsOnlyANameThatModelsXmlLists()
+        {
+            foreach (Func<string, bool> sendModel in new Func<string, bool>[] { new LEDcontrol().SendModel, new EditorLEDcontrol().SendModel, new TesterLEDcontrol().SendModel })
+            {
+                Assert.True(sendModel("Hunter"));
+                Assert.False(sendModel("Nobody"));
+            }
+        }
+
+        [Fact]
+        public void EEpromWriteFailsWhenABlockIsNotSent()
+        {
+            string unplugged = Path.Combine(Path.GetTempPath(), "LibraryTests.unplugged");
+            Func<Action<decimal>, bool>[] writes = {
+                progress => new LEDcontrol().EEpromWrite(5, 0x100, 16, new byte[16], p => progress(p)),
+                progress => new EditorLEDcontrol().EEpromWrite(5, 0x100, 16, new byte[16], p => progress(p)),
+                progress => new TesterLEDcontrol().EEpromWrite(5, 0x100, 16, new byte[16], p => progress(p)) };
+            Environment.SetEnvironmentVariable("USBDEVICE_FAIL", unplugged);
+            try
+            {
+                foreach (Func<Action<decimal>, bool> write in writes)
+                {
+                    // The device answers again once the first of the two blocks is done.
+                    File.WriteAllText(unplugged, "");
+                    Assert.False(write(progress => File.Delete(unplugged)));
+                }
+            }
+            finally
+            {
+                File.Delete(unplugged);
+                Environment.SetEnvironmentVariable("USBDEVICE_FAIL", null);
+            }
+        }
+
+        [Fact]
+        public void LEDcontrolLooksForTheProductIdItIsGiven()
+        {
+            // The device stand-in is product 0x0511.
+            Assert.True(new EditorLEDcontrol(0x187C, 0x0511).OpenDeviceIfNeeded());
+            Assert.False(new EditorLEDcontrol(0x187C, 0x0600).OpenDeviceIfNeeded());
+            Assert.False(new TesterLEDcontrol(0x187C, 0x0600).OpenDeviceIfNeeded());
         }
     }
 }

@@ -349,9 +349,9 @@ namespace GarriVel.AlienLights
                 ret = EEpromWriteStart(token, iaddr);    // Add to eeprom write start location
 
                 if (ret)
-                    SendEEpromData(outbuf, index);
-                else
-                    ret = false;
+                    ret = SendEEpromData(outbuf, index);
+                if (!ret)
+                    break;
 
                 //
                 // Add the amount shifted to the start location
@@ -407,6 +407,11 @@ namespace GarriVel.AlienLights
 
                 // Each reply carries the data in buf[1] through buf[8]. Byte 0 is not copied.
                 USBaccess.PollInput();
+                ret = USBaccess.status;
+                if (!ret)
+                {
+                    break;
+                }
 
                 if (index < len)
                     inbuf[index++] = USBaccess.buf[1];
@@ -710,7 +715,7 @@ namespace GarriVel.AlienLights
 
             // Models.xml is resolved against the current working directory. A missing file yields
             // an empty name and no error.
-            XmlTextReader reader = new XmlTextReader("Models.xml");
+            using XmlTextReader reader = new XmlTextReader("Models.xml");
             string strResult = string.Empty;
 
 
@@ -747,7 +752,7 @@ namespace GarriVel.AlienLights
             string strResult = string.Empty;
             string strCode = string.Empty;
 
-            XmlTextReader reader = new XmlTextReader("Models.xml");
+            using XmlTextReader reader = new XmlTextReader("Models.xml");
 
 
             while (reader.Read() && strResult == string.Empty)
@@ -770,9 +775,9 @@ namespace GarriVel.AlienLights
                 }
             }
 
-            // A null result means no code could be found, and SendModelPackages treats it as a
-            // failure.
-            if (strCode == string.Empty)
+            // A null result means no code was found for the name, and SendModelPackages treats it
+            // as a failure.
+            if (strResult == string.Empty)
                 return null;
 
             System.Text.Encoding encode = System.Text.Encoding.ASCII;

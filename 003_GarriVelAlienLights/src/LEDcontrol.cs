@@ -15,9 +15,13 @@ namespace GarriVel.AlienLights
 		public int VendorId = 0x187c;
         public int ProductId = 0x0511;
         /// <summary>
-        /// Fallback product id, tried only when no device answers to 0x0511.
+        /// Fallback product id, tried only when no device answers to the id searched first.
         /// </summary>
         private int m_OldProductId = 0x3410;
+        /// <summary>
+        /// The product id searched first: 0x0511, or the one given to the constructor.
+        /// </summary>
+        private int m_NewProductId = 0x0511;
 
         /// <summary>
         /// Zero means "not open"; -1 returned by OpenDevice is also folded back to zero, so callers
@@ -67,6 +71,7 @@ namespace GarriVel.AlienLights
 		{
 			VendorId = nVendorId;
 			ProductId = nProductId;
+			m_NewProductId = nProductId;
 		}
 		protected virtual void Dispose(bool disposing)
 		{
@@ -98,9 +103,9 @@ namespace GarriVel.AlienLights
 			if(USBDevicePath==""){
                 if (VendorId == 0)
                     return false;
-                // ProductId is reset here on every search, so a value given to the constructor is
-                // overwritten; the old id is used only if the current one is not found.
-                ProductId = 0x0511;
+                // ProductId is reset here on every search to the id given to the constructor (else
+                // 0x0511); the old id is used only if that one is not found.
+                ProductId = m_NewProductId;
                 if (!FindDevice(VendorId, ProductId, out USBDevicePath))
                 {
                     if (!FindDevice(VendorId, m_OldProductId, out USBDevicePath))
@@ -353,12 +358,11 @@ namespace GarriVel.AlienLights
 			{
 				retval = EEpromWriteStart(token, iaddr);
 
-				// The result of SendEEpromData is not checked, so retval reflects only the start
-				// command of the last block.
+				// The write stops at the first block whose start command or data fails.
 				if (retval)
-					SendEEpromData(outbuf, index);
-				else
-					retval = false;
+					retval = SendEEpromData(outbuf, index);
+				if (!retval)
+					break;
 
 				index += 8;
 				iaddr += 8;
@@ -405,6 +409,9 @@ namespace GarriVel.AlienLights
 
 				// Calculate output
 				u.PollInput();
+				retval = u.status;
+				if (!retval)
+					break;
 
 				if (index < len) inbuf[index++] = u.buf[1];
 				else break;
@@ -626,7 +633,7 @@ namespace GarriVel.AlienLights
 			if(!File.Exists(filename))
 				return DEFAULT_MODEL;
 
-			XmlTextReader reader = new XmlTextReader(filename);
+			using XmlTextReader reader = new XmlTextReader(filename);
 			string modelName = string.Empty;
 
 			while( reader.Read() && modelName == string.Empty)
@@ -644,8 +651,8 @@ namespace GarriVel.AlienLights
 			return modelName!=""?modelName:DEFAULT_MODEL;
 		}
 		/// <summary>
-		/// Returns the ASCII bytes of a code from Models.xml, or null when the file is missing or
-		/// no code was read.
+		/// Returns the ASCII bytes of the code of modelName from Models.xml, or null when the file
+		/// is missing or does not name that model.
 		/// </summary>
 		private byte[] GetModelCode(String modelName)
 		{
@@ -658,7 +665,7 @@ namespace GarriVel.AlienLights
 			string modelCode = string.Empty;
 			string auxName = string.Empty;
 
-			XmlTextReader reader = new XmlTextReader(filename);
+			using XmlTextReader reader = new XmlTextReader(filename);
 			while( reader.Read() && auxName == string.Empty)
 			{
 				if( reader.Name.ToLower()=="code")
@@ -673,7 +680,7 @@ namespace GarriVel.AlienLights
 					}
 				}
 			}
-			if(modelCode==string.Empty)
+			if(auxName==string.Empty)
                 return null;
             Encoding codification = Encoding.ASCII;
             byte[] buf = codification.GetBytes(modelCode);

@@ -28,7 +28,7 @@ namespace GarriVel.AlienLights
 	
 		/// <summary>
 		/// Public fields, so callers can retarget the device, but OpenDeviceIfNeeded resets
-		/// ProductId to 0x0511 before every search.
+		/// ProductId to 0x0511, or to the id given to the constructor, before every search.
 		/// </summary>
 		public	int VendorId	= 0x187C;	//Cyberel USB Vendor ID (6268) UPDATED
 		public int ProductId	= 0x0511;	//Cyberel USB Product ID(1297) UPDATED
@@ -36,6 +36,10 @@ namespace GarriVel.AlienLights
 		/// Fallback product id, tried only when no device with ProductId is found.
 		/// </summary>
 		private int m_OldProductId	= 0x3410;	//Cyberel USB Product ID (13328) 
+		/// <summary>
+		/// The product id searched first: 0x0511, or the one given to the constructor.
+		/// </summary>
+		private int m_NewProductId	= 0x0511;
 		/// <summary>
 		/// Zero means no open handle; OpenDeviceIfNeeded also maps an open result of -1 back to
 		/// zero.
@@ -79,6 +83,7 @@ namespace GarriVel.AlienLights
 		{
 			this.VendorId = nVendorId;
 			this.ProductId = nProductId;
+			this.m_NewProductId = nProductId;
 		}
 
 		/// <summary>
@@ -123,9 +128,9 @@ namespace GarriVel.AlienLights
 				if (VendorId == 0)
 					return false;
 
-                // Overwrites any ProductId set by a constructor, so the primary search always uses
-                // 0x0511.
-                this.ProductId = 0x0511;
+                // Undoes an earlier fallback, so the primary search always uses 0x0511 or the id
+                // given to the constructor.
+                this.ProductId = m_NewProductId;
 				result = FindDevice(VendorId, ProductId, out USBDevicePath);
 				if (!result)
 				{
@@ -425,12 +430,11 @@ namespace GarriVel.AlienLights
 			  {
 				// Send data to EEPROM
 				bResult = EEpromWriteStart(token,iaddr);
-				// The result of SendEEpromData is not checked; only the write-start result is
-				// kept, and only for the last packet.
+				// The write stops at the first packet whose write-start or data fails.
 				if(bResult)
-					SendEEpromData(outbuf, bufIndex);
-				else
-					bResult = false;
+					bResult = SendEEpromData(outbuf, bufIndex);
+				if(!bResult)
+					break;
 
 				bufIndex += 8;
 				iaddr += 8;
@@ -485,6 +489,9 @@ namespace GarriVel.AlienLights
 				// The reply is fetched through a new LEDcontrol inside USBaccess, not through this
 				// instance's handle.
 				tempCmd.PollInput();
+				bResult = tempCmd.status;
+				if(!bResult)
+					break;
 
 				if(bufIndex < len)
 					inbuf[bufIndex++] = tempCmd.buf[1];
@@ -746,7 +753,7 @@ namespace GarriVel.AlienLights
 			if(!System.IO.File.Exists(modelNamesFilePath))
 				return DEFAULT_MODEL;
 
-			System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(modelNamesFilePath);
+			using System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(modelNamesFilePath);
 			reader.XmlResolver = null;
 			string modelName = string.Empty;
 
@@ -768,8 +775,8 @@ namespace GarriVel.AlienLights
 		}
 
 		/// <summary>
-		/// Returns the code of the first "code" element found, as ASCII bytes, or null if the name
-		/// is empty, the file is missing or no code is found.
+		/// Returns the code of the "code" element paired with modelName, as ASCII bytes, or null if
+		/// the name is empty, the file is missing or does not name that model.
 		/// </summary>
 		private byte[] GetModelCode(string modelName)
 		{
@@ -782,7 +789,7 @@ namespace GarriVel.AlienLights
 
 			string modelCode = string.Empty;
 			string modelNameTemp = string.Empty;
-			System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(modelNamesFilePath);
+			using System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(modelNamesFilePath);
 			reader.XmlResolver = null;
 			
 			while(reader.Read() && modelNameTemp == string.Empty)
@@ -800,7 +807,7 @@ namespace GarriVel.AlienLights
 				}
 			}
 
-			if(modelCode == string.Empty)
+			if(modelNameTemp == string.Empty)
 				return null;
 
 			System.Text.Encoding encodeType = System.Text.Encoding.ASCII; 
