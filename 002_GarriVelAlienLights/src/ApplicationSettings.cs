@@ -5,7 +5,7 @@ namespace GarriVel.AlienLights
 {
 	/// <summary>
 	/// Reads the interface language from the machine-wide registry, creating the key and a default
-	/// value when they are absent.
+	/// value when the key is absent.
 	/// </summary>
 	public class ApplicationSettings
 	{
@@ -25,16 +25,18 @@ namespace GarriVel.AlienLights
 			// English.
 			try
 			{
-				// Opened writable so a missing or unreadable value can be reset.
-				Microsoft.Win32.RegistryKey RegKey = Registry.LocalMachine.OpenSubKey( @"Software\Cyberel\Cyberel AlienFX", true );
+				// Opened read-only so any account can read it: a missing or unreadable value is not
+				// reset, since the write throws into the outer catch.
+				Microsoft.Win32.RegistryKey RegKey = Registry.LocalMachine.OpenSubKey( @"Software\Cyberel\Cyberel AlienFX" );
 				if ( RegKey == null )
 				{
 					//Create Cyberel subkey
 					string SubKeyName = @"Cyberel\Cyberel AlienFX";
 					RegKey = Registry.LocalMachine.OpenSubKey( @"Software", true );
-					RegKey.CreateSubKey( SubKeyName );
-					// Reopened because CreateSubKey's return value is discarded and RegKey still
-					// points at the parent key.
+					RegKey.CreateSubKey( SubKeyName ).Close();
+					// Reopened because CreateSubKey's key is closed at once and RegKey, the
+					// parent key, is closed here.
+					RegKey.Close();
 					RegKey = Registry.LocalMachine.OpenSubKey( @"Software\" + SubKeyName, true );
 					if ( RegKey == null )
 						return Language;
@@ -51,7 +53,7 @@ namespace GarriVel.AlienLights
 				try
 				{
 					// IsDefined is tried on the raw registry object; if that throws, the catch
-					// below rewrites the value as English.
+					// below gives English.
 					if ( System.Enum.IsDefined( typeof( Languages ), Value ) )
 						Language = (Languages)Convert.ToInt32( Value );
 					else
@@ -62,6 +64,7 @@ namespace GarriVel.AlienLights
 					Language = Languages.English;
 					RegKey.SetValue( "DefaultLanguage", (int)Language );
 				}
+				RegKey.Close();
 			}
 			catch
 			{

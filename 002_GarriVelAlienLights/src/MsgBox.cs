@@ -155,6 +155,8 @@ namespace GarriVel.AlienLights
 					{
 						components.Dispose();
 					}
+					foreach ( System.Drawing.Image IconImage in _IconsArray )
+						IconImage?.Dispose();
 				}
 				base.Dispose(disposing);
 			}
@@ -293,25 +295,25 @@ namespace GarriVel.AlienLights
 		/// </summary>
 		public static DialogResult Show( string message )
 		{
-			MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message );
+			using MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message );
 			return MsgBXDsgnr.ShowDialog();
 		}
 
 		public static DialogResult Show( string message, string title )
 		{
-			MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message, title);
+			using MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message, title);
 			return MsgBXDsgnr.ShowDialog();
 		}
 
 		public static DialogResult Show( string message, string title, MsgBoxButtons buttons, MsgBoxIcon icon )
 		{
-			MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message, title, buttons, icon);
+			using MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message, title, buttons, icon);
 			return MsgBXDsgnr.ShowDialog();
 		}
 
 		public static DialogResult Show( string message, MsgBoxButtons buttons, MsgBoxIcon icon )
 		{
-			MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message, buttons, icon);
+			using MsgBoxDesigner MsgBXDsgnr = new MsgBoxDesigner( message, buttons, icon);
 			return MsgBXDsgnr.ShowDialog();
 		}
 	}

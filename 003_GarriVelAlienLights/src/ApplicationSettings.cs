@@ -275,18 +275,17 @@ namespace GarriVel.AlienLights
 
             string modelName = string.Empty;
             // When the registry has no usable name the controller is asked, and its answer is
-            // written back so later starts skip the query; any failure yields an empty name.
+            // written back so later starts skip the query; a failed query yields an empty name.
             LEDcontrol ledController = new LEDcontrol();
             try
             {
                 modelName = ledController.GetModel();
                 // Writing to HKEY_LOCAL_MACHINE may need elevation; a failure here throws into the
-                // catch, which also discards the name the controller has just returned.
+                // catch, which keeps the name the controller has just returned.
                 RegistryUpdateModel(modelName);
             }
             catch
             {
-                modelName = string.Empty;
             }
 
             return modelName;
@@ -296,11 +295,19 @@ namespace GarriVel.AlienLights
         {
             // The registry result is overwritten below, so the value returned reflects only the
             // controller's SendModel call.
-            bool error = RegistryUpdateModel(modelName);
+            bool error = false;
+            try
+            {
+                error = RegistryUpdateModel(modelName);
+            }
+            catch
+            {
+                // Without the rights to write HKEY_LOCAL_MACHINE the name is still cached and sent.
+            }
 
-            // The cached name changes even if the registry write or the send fails; RootPath is
-            // not recomputed here.
+            // The cached name and RootPath change even if the registry write or the send fails.
             _Model = modelName;
+            _Path = Application.StartupPath + @"\" + _Model;
 
             LEDcontrol ledController = new LEDcontrol();
             error = ledController.SendModel(modelName);
@@ -401,8 +408,8 @@ namespace GarriVel.AlienLights
         }
 
         /// <summary>
-        /// The language lives under HKEY_LOCAL_MACHINE and is opened for writing, so without rights
-        /// to write there the open throws and English is returned.
+        /// The language lives under HKEY_LOCAL_MACHINE and is opened read-only, so any account can
+        /// read it; a missing or unreadable value is then not rewritten, and English is returned.
         /// </summary>
         private static Languages GetDefaultLanguage()
         {
@@ -411,7 +418,7 @@ namespace GarriVel.AlienLights
             {
 
                 Microsoft.Win32.RegistryKey rKey;
-                rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Cyberel\Cyberel AlienFX", true);
+                rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Cyberel\Cyberel AlienFX");
                 if (rKey == null)
                 {
                     string regName = @"Cyberel\Cyberel AlienFX";
@@ -435,9 +442,8 @@ namespace GarriVel.AlienLights
                 try
                 {
                     // Enum.IsDefined with a boxed value requires the value's type to match the
-                    // enum's underlying type, so a value of another type throws and is replaced
-                    // with English by the catch below; an int not among the members also yields
-                    // English but is left as stored.
+                    // enum's underlying type, so a value of another type throws and yields English
+                    // in the catch below; an int not among the members also yields English.
                     if (Enum.IsDefined(typeof(GarriVel.AlienLights.Languages), tempObj))
                         language = (GarriVel.AlienLights.Languages)Convert.ToInt32(tempObj);
                     else
@@ -445,7 +451,8 @@ namespace GarriVel.AlienLights
                 }
                 catch
                 {
-                    // Overwrites an unreadable value with English so the next read succeeds.
+                    // The key is open read-only, so an unreadable value is not overwritten: the write
+                    // throws into the outer catch, which also gives English.
                     language = GarriVel.AlienLights.Languages.English;
                     rKey.SetValue("DefaultLanguage",(int) language);
                 }

@@ -150,6 +150,8 @@ namespace GarriVel.AlienLights
                     {
                         components.Dispose();
                     }
+                    foreach (Image icon in _IconsArray)
+                        icon?.Dispose();
                 }
                 base.Dispose(disposing);
             }
@@ -301,25 +303,25 @@ namespace GarriVel.AlienLights
 		/// </summary>
 		public static DialogResult Show( string message)
 		{
-            MsgBoxDesigner msg = new MsgBoxDesigner(message);
+            using MsgBoxDesigner msg = new MsgBoxDesigner(message);
 			return msg.ShowDialog();
 		}
 		
         public static DialogResult Show( string message, string title)
         {
-            MsgBoxDesigner msg = new MsgBoxDesigner( message, title);
+            using MsgBoxDesigner msg = new MsgBoxDesigner( message, title);
             return msg.ShowDialog();
         }
 
         public static DialogResult Show( string message, string title, MsgBoxButtons buttons, MsgBoxIcon icon)
         {
-            MsgBoxDesigner msg = new MsgBoxDesigner( message, title, buttons, icon);
+            using MsgBoxDesigner msg = new MsgBoxDesigner( message, title, buttons, icon);
             return msg.ShowDialog();
         } 
 
         public static DialogResult Show( string message, MsgBoxButtons buttons, MsgBoxIcon icon)
         {
-            MsgBoxDesigner msg = new MsgBoxDesigner( message, buttons, icon);
+            using MsgBoxDesigner msg = new MsgBoxDesigner( message, buttons, icon);
             return msg.ShowDialog();
         }
         #endregion

@@ -80,7 +80,7 @@ namespace GarriVel.AlienLights
 
             try
             {
-                RegistryKey regKey = Registry.LocalMachine.OpenSubKey("Software\\Cyberel\\Cyberel AlienFX", true);
+                RegistryKey regKey = Registry.LocalMachine.OpenSubKey("Software\\Cyberel\\Cyberel AlienFX");
 
                 if (regKey == null)
                 {
@@ -88,7 +88,8 @@ namespace GarriVel.AlienLights
 
                     // create parent key
                     regKey = Registry.LocalMachine.OpenSubKey("Software", true);
-                    regKey.CreateSubKey(parentKey);
+                    regKey.CreateSubKey(parentKey).Close();
+                    regKey.Close();
 
                     // create settings keys
                     regKey = Registry.LocalMachine.OpenSubKey("Software" + "\\" + parentKey, true);
@@ -102,7 +103,8 @@ namespace GarriVel.AlienLights
 
                 object langKeyVal = regKey.GetValue("DefaultLanguage");
                 
-                // key is missing, create it and use english
+                // value is missing: use english (an existing key is open read-only, so the write
+                // throws into the catch below, which gives english too)
                 if (langKeyVal == null)
                 {
                     regKey.SetValue("DefaultLanguage", (int)lang);
@@ -114,7 +116,8 @@ namespace GarriVel.AlienLights
                 {
                     // When the stored value is a string, IsDefined matches it against the enum
                     // names, and Convert.ToInt32 then throws for a name such as "French". The
-                    // catch below then resets the key to English.
+                    // catch below then gives English; the key is open read-only, so the value is
+                    // not reset.
                     if (Enum.IsDefined(typeof(Languages), langKeyVal)) lang = (Languages)Convert.ToInt32(langKeyVal);
                     else lang = Languages.English;
 
@@ -125,11 +128,11 @@ namespace GarriVel.AlienLights
                     lang = Languages.English;
                     regKey.SetValue("DefaultLanguage", (int)lang);
                 }
+                regKey.Close();
             }
             catch
             {
-                // The key is opened writable under LocalMachine, so lacking write access lands
-                // here. Any registry failure yields English.
+                // Any registry failure yields English.
                 lang = Languages.English;
             }
 
@@ -164,12 +167,12 @@ namespace GarriVel.AlienLights
                 // requests the model from the machine
                 model = cControl.GetModel();
                 // The hardware result is written to the registry so later lookups can skip the
-                // hardware. An exception from either call leaves the model empty.
+                // hardware. An exception from GetModel leaves the model empty; one from the
+                // registry write keeps it.
                 RegistryUpdateModel(model);
             }
             catch
             {
-                model = string.Empty;
             }
 
             return model;
@@ -177,7 +180,15 @@ namespace GarriVel.AlienLights
 
         static bool SetModel(string modelName)
         {
-            bool setModel = RegistryUpdateModel(modelName);
+            bool setModel = false;
+            try
+            {
+                setModel = RegistryUpdateModel(modelName);
+            }
+            catch
+            {
+                // Without the rights to write HKEY_LOCAL_MACHINE the name is still cached and sent.
+            }
 
             // update cache
             _Model = modelName;
