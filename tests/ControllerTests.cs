@@ -401,6 +401,28 @@ namespace AlienLights.Tests
         }
 
         [Fact]
+        public void CleaningAThemeWithoutADefaultVisualizationEmptiesTheList()
+        {
+            ThemeDataset theme = new ThemeDataset();
+            theme.Theme.Rows.Add("Test", "Predator", "Basic");
+            AddZone(theme, AddVisualization(theme, "New_Email", 1, ""), false, "SetColor", Color.Blue, "03");
+            theme.WriteXml(themeFile);
+            EventManager eventManager = new EventManager();
+            try
+            {
+                VisualizationManager manager = new VisualizationManager(eventManager);
+                manager.RefreshVisualization(EventType.NewEmail, "", true);
+                manager.CleanVisualizations();
+
+                Assert.Empty(manager.GetVisualizationList());
+            }
+            finally
+            {
+                eventManager.StopMonitoring();
+            }
+        }
+
+        [Fact]
         public void EEpromSchemeIsTheCommandsWithoutReportIdEndedByAnEmptyRecord()
         {
             LightsZoneController controller = new LightsZoneController();

@@ -63,8 +63,9 @@ namespace GarriVel.AlienLights
                 }
                 Application.Run(MainForm);
 			}
-			catch
+			catch (Exception ex)
 			{
+				LogManager.LogException(ex);
 			}
 
 			// Because the mutex is referenced after Run returns, it stays alive while the form

@@ -228,6 +228,9 @@ namespace GarriVel.AlienLights
             if (m_ApplicationFocusOn_Event != null) m_ApplicationFocusOn_Event.CloseHandle();
             if (m_EmailPendingOff_Event != null) m_EmailPendingOff_Event.CloseHandle();
             if (m_EmailPendingOn_Event != null) m_EmailPendingOn_Event.CloseHandle();
+            if (m_ConfigurationUpdated_Event != null) m_ConfigurationUpdated_Event.CloseHandle();
+            if (m_EnableController_Event != null) m_EnableController_Event.CloseHandle();
+            if (m_DisableController_Event != null) m_DisableController_Event.CloseHandle();
         }
 
 

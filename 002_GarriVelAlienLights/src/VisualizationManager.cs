@@ -74,10 +74,13 @@ namespace GarriVel.AlienLights
         {
             try
             {
+                VisualizationItem defaultVisualization = m_ThemeManager.GetDefaultVisualization();
                 MutexVisList.WaitOne();
                 m_VisualizationList.Clear();
+                // A theme without a default visualization leaves the list empty.
+                if (defaultVisualization != null)
+                    EnableVisualization(defaultVisualization);
                 MutexVisList.ReleaseMutex();
-                EnableVisualization(m_ThemeManager.GetDefaultVisualization());
             }
             catch (Exception ex)
             {
@@ -240,8 +243,10 @@ namespace GarriVel.AlienLights
                 // GetVisualizationList keeps pointing at the cleared old list.
                 m_VisualizationList = tmpList;
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                LogManager.LogException(ex);
+            }
             finally
             {
                 MutexVisList.ReleaseMutex();
