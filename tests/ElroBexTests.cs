@@ -99,7 +99,8 @@ namespace AlienLights.Tests
                 Click(dlg, "Close_button");
             });
 
-            user.Run();
+            // A run without errors exits with 0.
+            Assert.Equal(0, user.Run());
 
             Assert.Equal("000001.05", version);
             Assert.Equal("12 34 56 78 9A BC DE F0", serial);

@@ -27,7 +27,7 @@ namespace ElroBex
 						// Help exits without opening the tester window.
 						return 0;
 					default:
-						if (temp_params.StartsWith("/factory:"))
+						if (temp_params.ToLower().StartsWith("/factory:"))
 						{
 							string model = GarriVel.AlienLights.ApplicationSettings.Model;
 							t_MainTesterDlg.FactoryInstallation = true;
@@ -40,7 +40,7 @@ namespace ElroBex
 			}
 			// Blocks until the tester window closes.
 			Application.Run(t_MainTesterDlg);
-			return t_MainTesterDlg.ThereWasError ? 0 : 1;
+			return t_MainTesterDlg.ThereWasError ? 1 : 0;
 		}
 	}
 }
