@@ -297,6 +297,25 @@ namespace AlienLights.Tests
         #region Rules
 
         [Fact]
+        public void ZoneButtonsAreBuiltForAnyColumnCountAndAColourWithoutZonesColoursNothing()
+        {
+            ThemeManager.DSSystemLeds.ReadXml(Path.Combine(TestHelpers.BinFolder, "Predator", "SystemLeds.xml"), System.Data.XmlReadMode.InferSchema);
+            ThemeManager theme = ThemeManager.GetInstance();
+            theme.CreateNewTheme(WorkingMode.Basic);
+            using (ZoneControl zones = new ZoneControl(0))
+            {
+                zones.InitData(theme);
+                zones.RefreshData();
+                Assert.Equal("Keyboard", zones.ActiveZone);
+
+                theme.CurrentVisualization = new Visualization("Notepad", 3, "notepad.exe");
+                zones.RefreshData();
+                zones.SetColorToCurrentZone(Color.Red);
+                Assert.Equal("", zones.ActiveZone);
+            }
+        }
+
+        [Fact]
         public void PreviewFramesBlendAMorphAndAlternateAPulse()
         {
             EditorAction morph = new EditorAction(-1, EditorAction.ActionType.Morph, Color.FromArgb(0, 0, 0), Color.FromArgb(120, 60, 240), EditorAction.MotionType.Fast);

@@ -209,6 +209,25 @@ namespace AlienLights.Tests
         }
 
         [Fact]
+        public void ApplyOfAChangeThatCannotBeSavedLeavesTheActiveThemeAsItWas()
+        {
+            string file = CopyOfDefaultTheme("Unwritable.ath");
+            string active = ActiveTheme();
+
+            using (MainForm form = ShowMainForm(file))
+            {
+                ThemeManager.GetInstance().CurrentVisualization.SetZoneActionColor("Lid", 0, EditorAction.ActionType.SetColor, Color.White, Color.Empty);
+                // The theme's file is now a folder, which cannot be written.
+                File.Delete(file);
+                Directory.CreateDirectory(file);
+                Menu(form, "Apply_Command").PerformClick();
+                Assert.True(ThemeManager.GetInstance().IsModified);
+                ThemeManager.GetInstance().IsModified = false;
+            }
+            Assert.Equal(active, ActiveTheme());
+        }
+
+        [Fact]
         public void ThemeSwitchOpensTheThemeAndOpenSwitchMakesItActive()
         {
             string file = CopyOfDefaultTheme("Switch.ath");
@@ -305,6 +324,22 @@ namespace AlienLights.Tests
             Assert.False(theme.LoadTheme(other, new ThemeDataset()));
             Assert.True(theme.Empty);
             Assert.False(theme.IsModified);
+        }
+
+        [Fact]
+        public void FramesKeepTheirBlackGapsThroughTheThemeAndATweenOfNoFramesIsEmpty()
+        {
+            int red = Color.Red.ToArgb(), black = Color.Black.ToArgb();
+            Frames frames = new Frames();
+            foreach (int color in new[] { red, black, red, red })
+                frames.Add(new Frame(frames.Count + 1, color));
+            ThemeDataset dataset = new ThemeDataset();
+            Assert.True(frames.CopyToDataset(dataset, 1));
+
+            Frames loaded = new Frames();
+            loaded.LoadFromDataset(dataset, 1);
+            Assert.Equal(new[] { red, black, red, red }, Enumerable.Range(0, loaded.Count).Select(i => loaded[i].Color));
+            Assert.Empty(Tweener.CreateTweener(Color.Red, Color.Blue, 0));
         }
 
         [Fact]

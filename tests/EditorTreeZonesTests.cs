@@ -159,6 +159,21 @@ namespace AlienLights.Tests
         }
 
         [Fact]
+        public void AStartWithoutAnActiveThemeNameSaysSoAndTheTreeOfANewThemeRefreshesTheZones()
+        {
+            Registry.CurrentUser.CreateSubKey(ActiveThemeKey).DeleteValue("Theme", false);
+            // As at a program's start, no theme is loaded.
+            ThemeManager.GetInstance().Clear();
+            using (MainForm form = ShowNewAdvancedTheme(Path.Combine(m_Folder, "New.ath")))
+            {
+                TreeView tree = Field<TreeView>(form, "treeViewVisualizations");
+                tree.SelectedNode = tree.Nodes[1].Nodes[0];
+                Assert.Equal(5, Field<ArrayList>(Field<ZonesActionsControl>(form, "zonesActionsControl"), "_ZonesList").Count);
+            }
+            Assert.Contains(m_Dialogs, dialog => dialog.Contains("The theme file name is empty."));
+        }
+
+        [Fact]
         public void AnApplicationPickedFromTheStartMenuIsSavedForTheControllerAndRemoved()
         {
             string programs = Path.Combine(m_Folder, "ProgramData", "Microsoft", "Windows", "Start Menu", "Programs");
@@ -218,6 +233,8 @@ namespace AlienLights.Tests
         public void ZonesAreAddedRenamedAndRemovedAndTheChangedThemeIsSavedOnClose()
         {
             string file = Path.Combine(m_Folder, "Zones.ath");
+            // A closed window's zones no longer answer double clicks.
+            new MainForm().Dispose();
             using (MainForm form = ShowNewAdvancedTheme(file))
             {
                 ThemeManager theme = ThemeManager.GetInstance();
@@ -246,8 +263,9 @@ namespace AlienLights.Tests
                 theme.IsModified = false;
                 fans.Selected = true;
                 m_Answer = TypeZoneNames("Vents");
-                Invoke(zonesActions, typeof(ZonesActionsControl), "ShowEditZoneForm", fans._ZoneButton, EventArgs.Empty);
+                Invoke(fans._ZoneButton, typeof(Control), "OnDoubleClick", EventArgs.Empty);
                 Assert.True(theme.IsModified);
+                Assert.Equal(2, m_Dialogs.Count(dialog => dialog.StartsWith("AddZoneForm")));
                 Assert.Equal("Vents", fans._ZoneButton.ButtonText);
 
                 Field<ToolStripMenuItem>(form.MenuControl, "CloseTheme_Command").PerformClick();

@@ -104,6 +104,7 @@ namespace GarriVel.AlienLights
 				imageAttributes.SetColorMatrix(colorMatrix); 
 				
 				g.DrawImage(bm, new Rectangle(0,0,bm.Width, bm.Height), 0, 0, bm.Width, bm.Height, GraphicsUnit.Pixel, imageAttributes); 				
+				imageAttributes.Dispose();
 			}
 
 			return bResult;

@@ -144,7 +144,7 @@ namespace GarriVel.AlienLights
         #region Methods
 
         /// <summary>
-        /// This always returns false, even after a successful draw.
+        /// Returns true when the hot spot was drawn.
         /// </summary>
         public bool DrawHotSpot(Graphics g, string key)
         {
@@ -152,6 +152,7 @@ namespace GarriVel.AlienLights
             try
             {
                 _hotSpotList.DrawHotSpot(key, g);
+                result = true;
              }
             catch (ItemNotFoundException)
             {
@@ -197,12 +198,12 @@ namespace GarriVel.AlienLights
         }
 
         /// <summary>
-        /// This assumes keys run "01" up to Count without gaps, which holds in advanced mode but
-        /// not when basic-mode resources were skipped.
+        /// Keys run "01" up to Count in advanced mode, and up to LedsQty with gaps where basic-mode
+        /// resources were skipped.
         /// </summary>
         public void ClearAssosiatedZones()
         {
-            for (int i = 1; i <= _hotSpotList.Count; i++) SetZoneToHotSpot(i.ToString(), "");
+            for (int i = 1; i <= Math.Max(_hotSpotList.Count, BaseLedsView.LedsQty); i++) SetZoneToHotSpot(i.ToString(), "");
         }
         #endregion
     }

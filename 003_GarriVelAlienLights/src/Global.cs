@@ -49,15 +49,15 @@ namespace GarriVel.AlienLights
             color = _color;
         }
 
-        public void AddToCommandList(ArrayList commandList, int zoneId)
+        public void AddToCommandList(ArrayList commandList, int zoneId, Frame previousFrame)
         {
             if (commandList.Count > 0)
             {
                 Command lastCommand = (Command)commandList[commandList.Count - 1];
                 // Consecutive frames of the same colour merge into one command by lengthening its
-                // duration. Because black frames are skipped before this call, two runs of one
-                // colour split by black also merge into one command.
-                if (lastCommand.Color == this.color)
+                // duration. Black frames are skipped before this call, so a frame after a black
+                // one starts a new command and the gap stays in the frame ids.
+                if (lastCommand.Color == this.color && !previousFrame.IsBlack)
                     lastCommand.Duration++;
                 else
                     commandList.Add(new Command(this.frameid, zoneId, this.color, 1));
@@ -253,13 +253,15 @@ namespace GarriVel.AlienLights
             try
             {
                 ArrayList commandsList = new ArrayList();
+                Frame previousFrame = null;
 
                 foreach (Frame frame in frameList)
                 {
                     // Black frames are left out of the saved commands, so on reload they come back
                     // only as gap filler between coloured commands.
                     if (frame.Color != Color.FromKnownColor(KnownColor.Black).ToArgb())
-                        frame.AddToCommandList(commandsList, zoneId);
+                        frame.AddToCommandList(commandsList, zoneId, previousFrame);
+                    previousFrame = frame;
                 }
 
                 foreach (Command command in commandsList)

@@ -124,7 +124,7 @@ namespace GarriVel.AlienLights
 
         private ZoneLedMapControl zoneLedMapControl;
 
-        private bool m_loading_data = true;
+        private bool m_loading_data = false;
 
         private string m_UpdatePath = LocalizationManager.GetString("URLSupport", "http://support.example/");
 
@@ -1183,8 +1183,7 @@ namespace GarriVel.AlienLights
         private bool OpenTheme(string ThemeFileName)
         {
             // While this flag is true, SelectVisualization does not refresh the zone controls for
-            // each tree selection. The fields start as true, so selections during startup are
-            // suppressed as well. The flag is reset at the end whether or not the load succeeded.
+            // each tree selection. The flag is reset at the end whether or not the load succeeded.
             m_loading_data = true;
             bool isSuccess = false;
 
@@ -1290,6 +1289,8 @@ namespace GarriVel.AlienLights
                                 }
                             }
                         }
+                        else
+                            result = false;
                 }
                 else
                 {
@@ -1686,7 +1687,8 @@ namespace GarriVel.AlienLights
             string question = LocalizationManager.GetString("SaveChangesQuestion", "Save changes to the current theme?");
             // The && chain short-circuits. The save question appears only when the theme is
             // modified and has at least one visualization, and the theme is saved only when the
-            // user answers Yes.
+            // user answers Yes. A save that fails or is cancelled keeps the theme open with its
+            // changes; in a read-only state SaveTheme always fails, so a Yes answer blocks the close.
             if (themeManager.IsModified && themeManager.VisualizationList.Count > 0 && MsgBox.Show(question, MsgBoxButtons.YesNo, MsgBoxIcon.Question) == DialogResult.Yes)
                 canClose = SaveTheme();
             else
@@ -1713,14 +1715,6 @@ namespace GarriVel.AlienLights
                 zoneControl.RefreshData();
                 zonesActionsControl.RefreshData();
                 ClearAllTree();
-            }
-            else
-            {
-                // When the save fails or is cancelled in the editable state, closing still goes
-                // ahead and the changes are dropped. In a read-only state SaveTheme always fails,
-                // so a Yes answer blocks the close.
-                if (editableState == EditableState.Editable)
-                    canClose = true;
             }
             
             return canClose;
@@ -1797,9 +1791,9 @@ namespace GarriVel.AlienLights
                 }
 
 
-                // If the key exists but has no "Theme" value, the result is null rather than
-                // empty. Any exception gives "".
-                themeFileName = (string)appKey.GetValue("Theme");
+                // If the key exists but has no "Theme" value, the result is empty. Any exception
+                // gives "".
+                themeFileName = (string)appKey.GetValue("Theme", "");
             }
             catch
             {
@@ -1820,9 +1814,9 @@ namespace GarriVel.AlienLights
             {
                 // ensure the active theme registry key exists
                 string subKeyName = @"Software\Cyberel\Cyberel AlienFX\ActiveTheme";
-                // The machine key is opened for writing, which can fail without administrator
-                // rights. The exception is shown and "" is returned.
-                RegistryKey appKey = Registry.LocalMachine.OpenSubKey(subKeyName, true);
+                // The machine key is only read here, so users without administrator rights can
+                // read it too; it is opened for writing only to be created.
+                RegistryKey appKey = Registry.LocalMachine.OpenSubKey(subKeyName);
 
                 if (appKey == null)
                 {
@@ -1958,22 +1952,29 @@ namespace GarriVel.AlienLights
                 // remove old key
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\Cyberel\Cyberel AlienFX\ActiveTheme\Default");
 
-                // create new key
-                key = Registry.LocalMachine.OpenSubKey(@"Software\Cyberel\Cyberel AlienFX\ActiveTheme", true);
-                if (key == null)
+                // create new key. Without administrator rights the machine key cannot be written,
+                // and the old value is dropped as when the key cannot be opened.
+                try
                 {
-                    string subKeyName = @"Cyberel\Cyberel AlienFX\ActiveTheme";
-                    RegistryKey appKey = Registry.LocalMachine.OpenSubKey("Software", true);
-
-                    // Create the first part of the registry
-                    appKey.CreateSubKey(subKeyName);
-
-                    key = Registry.LocalMachine.OpenSubKey(@"Software\" + subKeyName, true);
+                    key = Registry.LocalMachine.OpenSubKey(@"Software\Cyberel\Cyberel AlienFX\ActiveTheme", true);
                     if (key == null)
-                        return;
-                }
+                    {
+                        string subKeyName = @"Cyberel\Cyberel AlienFX\ActiveTheme";
+                        RegistryKey appKey = Registry.LocalMachine.OpenSubKey("Software", true);
 
-                key.SetValue("Theme", theme);
+                        // Create the first part of the registry
+                        appKey.CreateSubKey(subKeyName);
+
+                        key = Registry.LocalMachine.OpenSubKey(@"Software\" + subKeyName, true);
+                        if (key == null)
+                            return;
+                    }
+
+                    key.SetValue("Theme", theme);
+                }
+                catch (System.Security.SecurityException)
+                {
+                }
             }
 
             key = Registry.CurrentUser.OpenSubKey(@"Software\Cyberel\Cyberel AlienFX", true);

@@ -21,8 +21,9 @@ namespace GarriVel.AlienLights
          int H = 10;
          int [] colors = new int[count];
 
-         // The gradient is drawn when the colors differ, or when the first color is all zero.
-         if (firstColor.ToArgb() == 0 || firstColor != lastColor)
+         // The gradient is drawn when the colors differ, or when the first color is all zero, for
+         // at least one light.
+         if (count > 0 && (firstColor.ToArgb() == 0 || firstColor != lastColor))
          {
             Bitmap bmp = new Bitmap(W, H);
             Rectangle rectangle = new Rectangle(0, 0, W, H);
@@ -36,6 +37,9 @@ namespace GarriVel.AlienLights
             {
                colors[j] = bmp.GetPixel(i, 5).ToArgb();
             }
+            brush.Dispose();
+            graphics.Dispose();
+            bmp.Dispose();
          }
          else 
          {

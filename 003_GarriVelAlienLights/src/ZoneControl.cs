@@ -116,9 +116,9 @@ namespace GarriVel.AlienLights
 
         public ZoneControl(int columns) : this()
         {
-            // Sets the field directly, skipping the setter, so the control width stays at the
-            // one-column default and a non-positive value is not rejected.
-            this._columns = columns;
+            // Goes through the setter, so the width fits the columns and a non-positive value
+            // keeps the one-column default.
+            this.Columns = columns;
         }
 
         protected override void Dispose( bool disposing )
@@ -343,10 +343,12 @@ namespace GarriVel.AlienLights
             // colour.
             if ((this._themeManager != null) && (this._themeManager.CurrentVisualization != null))
             {
-                // Without "all" checked only the active zone is coloured; ActiveZone must then be
-                // set, which holds whenever at least one button exists.
+                // Without "all" checked only the active zone is coloured; with no button there is
+                // no active zone and nothing is coloured.
                 if ( !this.checkBoxSelect.Checked)
                 {
+                    if (this._zoneButtonList.ActiveZone == null)
+                        return;
                     this._themeManager.CurrentVisualization.SetZoneActionColor(this._zoneButtonList.ActiveZone.ZoneName,
                                                                                 0, Action.ActionType.SetColor,
                                                                                 color, Color.Empty);
@@ -389,6 +391,8 @@ namespace GarriVel.AlienLights
         private void CleanZoneButtonList()
         {
             this.panelZoneButton.Controls.Clear();
+            foreach (ImageButtonZone btnZone in this._zoneButtonList)
+                btnZone.Dispose();
             this._zoneButtonList.Clear();
 
             // Unchecking "all" here raises CheckedChanged, which deselects every button on the now

@@ -308,11 +308,11 @@ namespace GarriVel.AlienLights
                         _BaseLedsViewZone.DrawHotSpot(graphics, sFrom);
                 }
 
-                // In Basic mode the hot spots are numbered separately from the LEDs, 1 to
-                // HotSpotList.Count, so they get their own loop.
+                // In Basic mode the hot spots are numbered separately from the LEDs, up to
+                // LedsQty with a gap where a hot spot is missing, so they get their own loop.
                 if (ApplicationSettings.Mode == WorkingMode.Basic)
                 {
-                    for (int i = 0; i < _BaseLedsViewZone.HotSpotList.Count; i++)
+                    for (int i = 0; i < BaseLedsView.LedsQty; i++)
                     {
                         string sFrom = String.Format("{0:00}", i + 1);
                         _BaseLedsViewZone.DrawHotSpot(graphics, sFrom);
@@ -320,7 +320,11 @@ namespace GarriVel.AlienLights
                 }
 
                 _BaseLedsViewZone.DrawArrows(graphics);
+                graphics.Dispose();
+                Image previousImage = pictureBoxZoneLedsMap.Image;
                 pictureBoxZoneLedsMap.Image = bitmap;
+                if (previousImage != null)
+                    previousImage.Dispose();
             }
             catch (Exception ex)
             {
@@ -373,7 +377,7 @@ namespace GarriVel.AlienLights
                 // index in Basic mode.
                 if (ApplicationSettings.Mode == WorkingMode.Basic)
                 {
-                    for (int i = 0; i < _BaseLedsViewZone.HotSpotList.Count; i++)
+                    for (int i = 0; i < BaseLedsView.LedsQty; i++)
                     {
                         string ledNumber = String.Format("{0:00}", i + 1);
                         _BaseLedsViewZone.DrawHotSpot(graphics, ledNumber);
@@ -381,7 +385,11 @@ namespace GarriVel.AlienLights
                 }
 
                 _BaseLedsViewZone.DrawArrows(graphics);
+                graphics.Dispose();
+                Image previousImage = pictureBoxZoneLedsMap.Image;
                 pictureBoxZoneLedsMap.Image = bitmap;
+                if (previousImage != null)
+                    previousImage.Dispose();
             }
             catch (Exception ex)
             {
@@ -479,7 +487,6 @@ namespace GarriVel.AlienLights
         public void PlayPreview(string zoneName)
         {
             IntPtr cur = GetCursor();
-            SetCursor(System.Windows.Forms.Cursors.WaitCursor.Handle);
             _CurrentActionZoneList = new CurrentActionZoneList();
             // Every zone starts its preview at its first action.
             int index = 0;
@@ -515,6 +522,7 @@ namespace GarriVel.AlienLights
             if (_CurrentActionZoneList.Count == 0)
                 return;
             // Begin Preview
+            SetCursor(System.Windows.Forms.Cursors.WaitCursor.Handle);
             // Clear any signal left from an earlier preview, so that WaitOne waits for this run
             // instead of returning at once.
             _WaitForPreviewEnd.Reset();
@@ -542,7 +550,7 @@ namespace GarriVel.AlienLights
                 Action action = currentActionZone.CurrentAction;
                 if (action == null)
                 {
-                    _CurrentActionZoneList.Remove(currentActionZone);
+                    indexes.Add(currentActionZone);
                     continue;
                 }
                 if (currentActionZone.ProcessNextTime)

@@ -83,7 +83,7 @@ namespace GarriVel.AlienLights
 			Actions_panel.EnableAutoScrollVertical = true;
 
 			// The handler is attached to a static event, so every ZoneActions instance opens the
-			// edit form through this control.
+			// edit form through this control; Dispose detaches it.
 			ZoneActions.ZoneDoubleClick += new ZoneActions.ZoneDoubleClickHandler(ShowEditZoneForm);
 
 			SetCorrectLanguage();
@@ -109,6 +109,7 @@ namespace GarriVel.AlienLights
 		{
 			if( disposing )
 			{
+				ZoneActions.ZoneDoubleClick -= new ZoneActions.ZoneDoubleClickHandler(ShowEditZoneForm);
 				if(components != null)
 				{
 					components.Dispose();
@@ -351,6 +352,7 @@ namespace GarriVel.AlienLights
 		{
 			Clear();
 			_ActionsCount = 0;
+			_MaxNumberAction = 0;
 			_CurrentZoneActions = null;
 			AddZone_imageButtonControl.Enabled = false;
 			AddAction_imageButtonControl.Enabled = false;
@@ -515,15 +517,15 @@ namespace GarriVel.AlienLights
 			{
 				znz.Loop = arg.Loop;
 			}
-			if (ZoneChanged != null)
-			{
-				if (arg.Selected)
-					ZoneChanged(this._CurrentZoneActions.ZoneName);
-			}
 			else
 			{
 				string error = LocalizationManager.GetString("ReviewThemeError", "Please Review Theme.");
 				MsgBox.Show(error);
+			}
+			if (ZoneChanged != null)
+			{
+				if (arg.Selected)
+					ZoneChanged(this._CurrentZoneActions.ZoneName);
 			}
 		}
 
