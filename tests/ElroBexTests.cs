@@ -119,6 +119,32 @@ namespace AlienLights.Tests
         }
 
         [Fact]
+        public void ABoardErrorInAColourTestExitsWithOne()
+        {
+            string unplugged = Path.Combine(Path.GetTempPath(), "elrobex-unplugged");
+            Environment.SetEnvironmentVariable("USBDEVICE_FAIL", unplugged);
+            try
+            {
+                Operator user = new Operator();
+                user.Steps.Enqueue(dlg =>
+                {
+                    File.WriteAllText(unplugged, "");
+                    Click(dlg, "LedsInRed_button");
+                    File.Delete(unplugged);
+                    Click(dlg, "Close_button");
+                });
+
+                Assert.Equal(1, user.Run());
+                Assert.Contains(L("BoardError", "It seems there is some problem with the AlienFX board"), user.Messages);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("USBDEVICE_FAIL", null);
+                File.Delete(unplugged);
+            }
+        }
+
+        [Fact]
         public void ColourTestsRunInOrderAndANoGetsOneRetry()
         {
             Operator user = new Operator();

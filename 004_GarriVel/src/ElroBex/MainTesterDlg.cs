@@ -688,6 +688,7 @@ namespace ElroBex
 			else
 			{
 				string tstr = LocalizationManager.GetString( "BoardError", "It seems there is some problem with the AlienFX board" );
+				_ThereWasError = true;
 				MessageBox.Show( tstr, title );
 			}
 
