@@ -13,7 +13,7 @@ using TesterLEDcontrol = ElroBex::GarriVel.AlienLights.LEDcontrol;
 namespace AlienLights.Tests
 {
     /// <summary>
-    /// The shared library (001): LED groups and their packets, and its LEDcontrol with the Editor's
+    /// The shared library: LED groups and their packets, and its LEDcontrol with the Editor's
     /// and the tester's copies of it, against the device stand-in.
     /// </summary>
     public class LibraryTests
