@@ -142,11 +142,9 @@ namespace GarriVel.AlienLights {
 
 			// A null table keeps the current lights; any other table replaces them all.
 			Clear();
-			Led l;
 			foreach(ThemeDataset.LedRow ledInfoRow in ledInfoTable.Rows)
 			{
-				l = new Led(ledInfoRow.Name, ledInfoRow.Led_Id);
-				this.Add(l);
+				this.Add(new Led(ledInfoRow.Name, ledInfoRow.Led_Id));
 			}
 			// Sorting uses CompareTo, so lights end up ordered by RegisterId.
 			this.Sort();

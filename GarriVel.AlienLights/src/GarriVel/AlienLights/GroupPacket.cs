@@ -91,7 +91,7 @@ namespace GarriVel.AlienLights
             byte[] InfoCommand = new byte[REPORT_LENGTH];
 
             //Controll a group.
-            InfoCommand[0] = (byte)0;
+            InfoCommand[0] = 0;
             InfoCommand[1] = (byte)ActionEnum.Loop;
             return InfoCommand;
         }

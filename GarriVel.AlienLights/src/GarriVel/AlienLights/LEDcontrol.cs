@@ -221,10 +221,10 @@ namespace GarriVel.AlienLights
 
             byte[] outbuf = GetModelCode(modelName);
 
-            const int MAX_FIREWARE_LENGTH = 8;
+            const int MAX_MODEL_CODE_LENGTH = 8;
 
             // The code must be 1 to 8 bytes so that it fits in a single 8-byte data message.
-            if (outbuf == null || outbuf.Length == 0 || outbuf.Length > MAX_FIREWARE_LENGTH)
+            if (outbuf == null || outbuf.Length == 0 || outbuf.Length > MAX_MODEL_CODE_LENGTH)
                 return false;
             //
             // Model code
@@ -323,28 +323,26 @@ namespace GarriVel.AlienLights
         {
             bool ret = true;
             UInt32 index = 0;
-            int len_1 = 0;
-            int len_2 = 0;
-
-            USBaccess USBaccess = new USBaccess();
+            int blockCount = 0;
+            int remainder = 0;
 
             // Determin how many bytes message we need to send.
             if (len > 0 && len <= 8)
-                len_1 = 1;
+                blockCount = 1;
             else if (len > 8)
             {
                 // Each message carries 8 data bytes. For example, len 20 gives 2 full messages
                 // plus 1 partial, so 3 in total, and the progress values are 1/3, 2/3 and 1. A len
                 // of zero or less sends nothing and returns true.
-                len_1 = len / 8;
-                len_2 = len % 8;
+                blockCount = len / 8;
+                remainder = len % 8;
             }
 
-            if (len_2 != 0)
-                len_1++;
+            if (remainder != 0)
+                blockCount++;
 
-            decimal total = (decimal)(len_1);
-            while (len_1 > 0)
+            decimal total = blockCount;
+            while (blockCount > 0)
             {
                 ret = EEpromWriteStart(token, iaddr);    // Add to eeprom write start location
 
@@ -359,9 +357,9 @@ namespace GarriVel.AlienLights
                 index += 8;
                 // Both the source index and the device address advance by one full message.
                 iaddr += 8;
-                len_1--;
+                blockCount--;
                 if (SetPercentValue != null)
-                    SetPercentValue((total - (decimal)len_1) / total);
+                    SetPercentValue((total - blockCount) / total);
             }
             return ret;
         }
@@ -380,19 +378,19 @@ namespace GarriVel.AlienLights
             UInt32 index = 0;
             // The number of 8-byte reads is rounded up. For example, len 256 gives 32 reads and
             // len 10 gives 2. The last read copies only the bytes still needed.
-            UInt32 len_1 = len / 8;
-            UInt32 len_2 = len % 8;
+            UInt32 blockCount = len / 8;
+            UInt32 remainder = len % 8;
 
-            USBaccess USBaccess = new USBaccess();
+            USBaccess usbAccess = new USBaccess();
 
             // Determin how many bytes message we need to receive.
             if (len > 0 && len < 8)
-                len_1 = 1;
-            else if (len_2 > 0)
-                len_1++;
+                blockCount = 1;
+            else if (remainder > 0)
+                blockCount++;
 
-            decimal total = (decimal)(len_1);
-            while (len_1 > 0)
+            decimal total = blockCount;
+            while (blockCount > 0)
             {
                 ret = EEpromReadBytes(token, iaddr);
 
@@ -406,15 +404,15 @@ namespace GarriVel.AlienLights
                 }
 
                 // Each reply carries the data in buf[1] through buf[8]. Byte 0 is not copied.
-                USBaccess.PollInput();
-                ret = USBaccess.status;
+                usbAccess.PollInput();
+                ret = usbAccess.status;
                 if (!ret)
                 {
                     break;
                 }
 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[1];
+                    inbuf[index++] = usbAccess.buf[1];
                 else
                 {
                     // The loop ends as soon as len bytes have been stored, so inbuf must hold at
@@ -423,58 +421,58 @@ namespace GarriVel.AlienLights
                 }
                 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[2];
+                    inbuf[index++] = usbAccess.buf[2];
                 else
                 {
                     break;
                 }
                 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[3];
+                    inbuf[index++] = usbAccess.buf[3];
                 else
                 {
                     break;
                 }
                 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[4];
+                    inbuf[index++] = usbAccess.buf[4];
                 else 
                 {
                     break;
                 }
                 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[5];
+                    inbuf[index++] = usbAccess.buf[5];
                 else
                 {
                     break;
                 }
                 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[6];
+                    inbuf[index++] = usbAccess.buf[6];
                 else
                 {
                     break;
                 }
                 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[7];
+                    inbuf[index++] = usbAccess.buf[7];
                 else
                 {
                     break;
                 }
                 
                 if (index < len)
-                    inbuf[index++] = USBaccess.buf[8];
+                    inbuf[index++] = usbAccess.buf[8];
                 else
                 {
                     break;
                 }
                 
                 iaddr += 8;
-                len_1--;
+                blockCount--;
                 if (SetPercentValue != null)
-                    SetPercentValue((total - (decimal)len_1) / total);
+                    SetPercentValue((total - blockCount) / total);
 
             }
 
@@ -597,10 +595,6 @@ namespace GarriVel.AlienLights
             response = new Byte[256];
             UInt32 iaddr = EE_MODEL_NUMBER_LOC;
 
-            LEDcontrol dev = new LEDcontrol();
-
-            USBaccess USBaccess = new USBaccess();
-
             for (int i = 0; i < response.Length; i++)
                 response[i] = 0;
 
@@ -669,8 +663,7 @@ namespace GarriVel.AlienLights
         {
             Byte[] response = new Byte[256];
 
-            bool ret = this.ReadModel(out response);
-            if (!ret || response.Length == 0)
+            if (!this.ReadModel(out response) || response.Length == 0)
                 throw new LEDControlException("The model could not be read.");
 
             string strModel = string.Empty;
@@ -694,7 +687,7 @@ namespace GarriVel.AlienLights
             strModel = string.Empty;
             // Only the text before the first empty piece is kept, so a run of two NULs ends the
             // code. For example, "XM\0\0R1" yields "XM".
-            while (i < value.Length && value[i].ToString() != string.Empty)
+            while (i < value.Length && value[i] != string.Empty)
                 strModel += value[i++];
 
             return GetModelName(strModel);
@@ -780,10 +773,8 @@ namespace GarriVel.AlienLights
             if (strResult == string.Empty)
                 return null;
 
-            System.Text.Encoding encode = System.Text.Encoding.ASCII;
-
             // The code is sent as raw ASCII bytes with no terminator.
-            return encode.GetBytes(strCode);
+            return System.Text.Encoding.ASCII.GetBytes(strCode);
         }
 
         /// <summary>
@@ -811,7 +802,7 @@ namespace GarriVel.AlienLights
             // The version keeps the default "00000000" when the request or the poll fails.
             versionNumber = "00000000";
 
-            USBaccess USBaccess = new USBaccess();
+            USBaccess usbAccess = new USBaccess();
 
             if (!OpenDeviceIfNeeded())
                 return false;
@@ -827,11 +818,11 @@ namespace GarriVel.AlienLights
             if (!status)
                 return false;
 
-            USBaccess.PollInput();
+            usbAccess.PollInput();
 
-            status = USBaccess.status;
+            status = usbAccess.status;
             if (status)
-                versionNumber = Encoding.ASCII.GetString(USBaccess.buf, 1, 8);
+                versionNumber = Encoding.ASCII.GetString(usbAccess.buf, 1, 8);
 
             return status;
         }
@@ -840,7 +831,7 @@ namespace GarriVel.AlienLights
         {
             serialNumber = "00000000";
 
-            USBaccess USBaccess = new USBaccess();
+            USBaccess usbAccess = new USBaccess();
 
             if (!OpenDeviceIfNeeded())
                 return false;
@@ -856,16 +847,16 @@ namespace GarriVel.AlienLights
             if (!status)
                 return false;
 
-            USBaccess.PollInput();
+            usbAccess.PollInput();
 
-            status = USBaccess.status;
+            status = usbAccess.status;
             if (status)
             {
                 // The 8 reply bytes become two-digit hex pairs separated by spaces. For example,
                 // 0x01 and 0xA0 give "01 A0".
                 serialNumber = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2} {6:X2} {7:X2}",
-                    USBaccess.buf[1], USBaccess.buf[2], USBaccess.buf[3], USBaccess.buf[4],
-                    USBaccess.buf[5], USBaccess.buf[6], USBaccess.buf[7], USBaccess.buf[8]);
+                    usbAccess.buf[1], usbAccess.buf[2], usbAccess.buf[3], usbAccess.buf[4],
+                    usbAccess.buf[5], usbAccess.buf[6], usbAccess.buf[7], usbAccess.buf[8]);
             }
 
             return status;
