@@ -13,7 +13,7 @@ using TesterDlg = ElroBex::ElroBex.MainTesterDlg;
 namespace AlienLights.Tests
 {
     /// <summary>
-    /// The tester (004) against the device stand-in: its Main runs in this process as the program does,
+    /// The tester against the device stand-in: its Main runs in this process as the program does,
     /// and an Operator plays the user.
     /// </summary>
     public class ElroBexTests : IDisposable
