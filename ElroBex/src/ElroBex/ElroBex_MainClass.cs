@@ -11,10 +11,10 @@ namespace ElroBex
 			// it is being built already uses the user's language.
 			GarriVel.AlienLights.LocalizationManager.SetCulture(GarriVel.AlienLights.ApplicationSettings.Language);
 			MainTesterDlg t_MainTesterDlg = new MainTesterDlg();
-			foreach(string temp_params in param)
+			foreach(string arg in param)
 			{
 				// Switch matching ignores case. Unrecognised switches are ignored silently.
-				switch(temp_params.ToLower())
+				switch(arg.ToLower())
 				{
 					case "/autoupgrade":
 						t_MainTesterDlg.AutoStartUpgrade = true;
@@ -27,13 +27,12 @@ namespace ElroBex
 						// Help exits without opening the tester window.
 						return 0;
 					default:
-						if (temp_params.ToLower().StartsWith("/factory:"))
+						if (arg.ToLower().StartsWith("/factory:"))
 						{
-							string model = GarriVel.AlienLights.ApplicationSettings.Model;
 							t_MainTesterDlg.FactoryInstallation = true;
 							// The model name is everything after the first colon, e.g.
 							// "/factory:M15" gives "M15".
-							t_MainTesterDlg.ModelName = temp_params.Substring(temp_params.IndexOf(':') + 1);
+							t_MainTesterDlg.ModelName = arg.Substring(arg.IndexOf(':') + 1);
 						}
 						break;
 				}

@@ -785,9 +785,7 @@ namespace ElroBex
 			// Stops at the first rejected command. Commands already sent are not undone.
 			foreach( byte[] command in packet.GroupActionsInfoCommands )
 			{
-				bool go;
-				go = ledControl.SendCommand( command );
-				if( go == false )
+				if( ledControl.SendCommand( command ) == false )
 					return false;
 			}
 
@@ -1046,14 +1044,14 @@ namespace ElroBex
 			tp.Luid				= 0L;
 			tp.Attr				= SE_PRIVILEGE_ENABLED;
 
-			IntPtr hproc		= System.IntPtr.Zero;
-            ok					= OpenProcessToken( GetCurrentProcess(), (TOKEN_ADJUST_PRIVILEGES|TOKEN_QUERY), ref hproc );
+			IntPtr htok		= System.IntPtr.Zero;
+            ok					= OpenProcessToken( GetCurrentProcess(), (TOKEN_ADJUST_PRIVILEGES|TOKEN_QUERY), ref htok );
 			if( ok )
 			{
 				ok				= LookupPrivilegeValue( null, SE_SHUTDOWN_NAME, ref tp.Luid );
 				if( ok )
 				{
-					ok			= AdjustTokenPrivileges( hproc, false, ref tp, 0, System.IntPtr.Zero, System.IntPtr.Zero);
+					ok			= AdjustTokenPrivileges( htok, false, ref tp, 0, System.IntPtr.Zero, System.IntPtr.Zero);
 					if( ok )
 						ok		= ExitWindowsEx( flags, 0 );
 				}
@@ -1188,23 +1186,23 @@ namespace ElroBex
 				return;
 			}
 
-			int counter = 0;
+			int highestVersion = 0;
 			string fileName = "";
 			foreach( string file in filesF )
 			{
 				try
 				{
-					string find = Path.GetFileNameWithoutExtension( file );
-					int number = find.IndexOf( '_' );
+					string nameRom = Path.GetFileNameWithoutExtension( file );
+					int index = nameRom.IndexOf( '_' );
 					// The text after the first underscore in the file name must be a whole number,
 					// so "FW_105.ROM" gives 105. A name without an underscore is parsed whole,
 					// since IndexOf returns -1. Names that don't parse are skipped.
-					int version = Convert.ToInt32( find.Substring( number + 1 ) );
-					// Only versions above zero can be picked, because counter starts at 0. On a
+					int version = Convert.ToInt32( nameRom.Substring( index + 1 ) );
+					// Only versions above zero can be picked, because highestVersion starts at 0. On a
 					// tie the file listed first stays.
-					if( version > counter )
+					if( version > highestVersion )
 					{
-						counter = version;
+						highestVersion = version;
 						fileName = file;
 					}
 				}

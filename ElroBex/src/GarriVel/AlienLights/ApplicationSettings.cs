@@ -66,8 +66,7 @@ namespace GarriVel.AlienLights
 
         public static void InitSettings()
         {
-            string initModel = GetModel();
-            _Model = initModel;
+            _Model = GetModel();
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace GarriVel.AlienLights
 		 ***/
 		private void FillLedsBytes(byte[] ledsInfo, LedsGroup ledsGroup)
 		{
-			int ledsInfoIntVar = 0;
+			int ledsMask = 0;
 
 			if((ledsGroup == null) || (ledsGroup.IsEmpty()))
 			{
@@ -110,19 +110,17 @@ namespace GarriVel.AlienLights
 				throw new GroupPacketException(str);
 			}
 
-			ArrayList ledsList = new ArrayList();
-
 			// SET THE BIT OF EACH LED
 			foreach(Led led in ledsGroup.Leds)
 			{
 				// Register id n sets bit n-1, e.g. ids 1 and 10 give 0x201.
-				ledsInfoIntVar = ledsInfoIntVar | (1 << (led.RegisterId - 1));
+				ledsMask = ledsMask | (1 << (led.RegisterId - 1));
 			}
 
 			// SPLIT THE BITS INTO THE BYTE ARRAY
-			ledsInfo[0] = (byte) ((ledsInfoIntVar & 0xF0000) >> 16);
-			ledsInfo[1] = (byte) ((ledsInfoIntVar & 0x0FF00) >> 8);
-			ledsInfo[2] = (byte) ((ledsInfoIntVar & 0x000FF));
+			ledsInfo[0] = (byte) ((ledsMask & 0xF0000) >> 16);
+			ledsInfo[1] = (byte) ((ledsMask & 0x0FF00) >> 8);
+			ledsInfo[2] = (byte) ((ledsMask & 0x000FF));
 		} // end FillLedsBytes
 
 		

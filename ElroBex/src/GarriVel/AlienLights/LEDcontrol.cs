@@ -298,10 +298,8 @@ namespace GarriVel.AlienLights
 			if (data == null || data.Length == 0 || data.Length > BUFFER_SIZE)
 				return false;
 
-			const uint EEPROM_LOCATION = EE_MODEL_NUMBER_LOC;
-			
 			bool result = true;
-			result = EEpromWrite(TOKEN_MODEL, EEPROM_LOCATION, data.Length, data);
+			result = EEpromWrite(TOKEN_MODEL, EE_MODEL_NUMBER_LOC, data.Length, data);
 			if(!result)
 			{
 				SendReset();
@@ -411,7 +409,6 @@ namespace GarriVel.AlienLights
   
 
 			// Packet up the data into individual blocks of data that is 8 bytes or less
-			USBaccess tempCmd = new USBaccess();
 			  
 			if(len > 0 && len <= 8 )
 				loopCnt = 1;
@@ -465,7 +462,7 @@ namespace GarriVel.AlienLights
   
 
 			// Packet up the data into individual blocks of data that is 8 bytes or less
-			USBaccess tempCmd = new USBaccess();
+			USBaccess usbAccess = new USBaccess();
   
 			if(len > 0 && len < 8 )
 				loopCnt = 1;
@@ -488,48 +485,48 @@ namespace GarriVel.AlienLights
 
 				// The reply is fetched through a new LEDcontrol inside USBaccess, not through this
 				// instance's handle.
-				tempCmd.PollInput();
-				bResult = tempCmd.status;
+				usbAccess.PollInput();
+				bResult = usbAccess.status;
 				if(!bResult)
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[1];
+					inbuf[bufIndex++] = usbAccess.buf[1];
 				else
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[2];
+					inbuf[bufIndex++] = usbAccess.buf[2];
 				else
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[3];
+					inbuf[bufIndex++] = usbAccess.buf[3];
 				else
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[4];
+					inbuf[bufIndex++] = usbAccess.buf[4];
 				else
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[5];
+					inbuf[bufIndex++] = usbAccess.buf[5];
 				else
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[6];
+					inbuf[bufIndex++] = usbAccess.buf[6];
 				else
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[7];
+					inbuf[bufIndex++] = usbAccess.buf[7];
 				else
 					break;
 
 				if(bufIndex < len)
-					inbuf[bufIndex++] = tempCmd.buf[8];
+					inbuf[bufIndex++] = usbAccess.buf[8];
 				else
 					break;
 
@@ -665,10 +662,7 @@ namespace GarriVel.AlienLights
             for (int j = 0; j < response.Length; j++)
                 response[j] = 0x00;
 
-			uint nStart = EE_MODEL_NUMBER_LOC;
-			LEDcontrol AlienFx = new LEDcontrol();
-			USBaccess usbAccess = new USBaccess();
-			bool result = EEpromRead(TOKEN_MODEL,nStart,(uint)response.Length,response);
+			bool result = EEpromRead(TOKEN_MODEL,EE_MODEL_NUMBER_LOC,(uint)response.Length,response);
 			if(!result)
 			{
 				SetError(-1,LocalizationManager.GetString("RecievingDataError","Error Receiving Data."));
@@ -725,23 +719,21 @@ namespace GarriVel.AlienLights
 			// On a read failure the default model name is returned, not an error.
 			if(!ReadModel(out response)||response.Length == 0)
 			{
-				string s = LocalizationManager.GetString("GetModel function","The model could not be read.");
 				return DEFAULT_MODEL;
 			}
 			string modelName = string.Empty;
-			System.Text.Encoding e = System.Text.Encoding.ASCII; 
-			modelName = e.GetString(response);
-			string temp = string.Empty;
+			modelName = System.Text.Encoding.ASCII.GetString(response);
+			string modelCode = string.Empty;
 			// Joins the text before the first NUL. For example, "AB\0\0..." gives "AB".
 			string[] modelNameTmp = modelName.Split('\0');
 			int i = 0;
-			temp = String.Empty; 
-			while(i < modelNameTmp.Length && modelNameTmp[i].ToString()!= String.Empty)
+			modelCode = String.Empty; 
+			while(i < modelNameTmp.Length && modelNameTmp[i]!= String.Empty)
 			{
-				temp = temp + modelNameTmp[i++];
+				modelCode = modelCode + modelNameTmp[i++];
 			} 
 
-			return GetModelName(temp);
+			return GetModelName(modelCode);
 		}
 
 		private string GetModelName(string modelCode)
@@ -810,8 +802,7 @@ namespace GarriVel.AlienLights
 			if(modelNameTemp == string.Empty)
 				return null;
 
-			System.Text.Encoding encodeType = System.Text.Encoding.ASCII; 
-			return encodeType.GetBytes(modelCode);
+			return System.Text.Encoding.ASCII.GetBytes(modelCode);
 		}
 
 		#endregion
