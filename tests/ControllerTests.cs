@@ -26,7 +26,7 @@ using VisualizationManager = Controller::GarriVel.AlienLights.VisualizationManag
 namespace AlienLights.Tests
 {
     /// <summary>
-    /// The Controller (002) playing the active theme on the device stand-in. Each test points the
+    /// The Controller playing the active theme on the device stand-in. Each test points the
     /// user's active theme at a small theme of its own and logs the device's reports.
     /// </summary>
     public class ControllerTests : IDisposable

@@ -1,5 +1,5 @@
 /* Stand-in for the native focus hook library CyberelAlienFXHK.dll that
- * 002_GarriVelAlienLights/src/AlienLightsHK.cs imports: a system-wide hook of window focus changes,
+ * AlienLightsController/src/GarriVel/AlienLights/AlienLightsHK.cs imports: a system-wide hook of window focus changes,
  * which Linux lacks. Built as libCyberelAlienFXHK.so, the name Mono probes for that import.
  * While hooking, a thread watches which X window has the focus on the display in $DISPLAY
  * (_NET_ACTIVE_WINDOW, else XGetInputFocus), asks the X server which process made it (X-Resource
