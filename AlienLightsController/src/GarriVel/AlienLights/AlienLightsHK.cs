@@ -32,9 +32,9 @@ namespace GarriVel.AlienLights
 		/// before the call.
 		/// </summary>
 		[DllImport("CyberelAlienFXHK.dll", CharSet=CharSet.Auto)]
-		public static extern void GetFocusOffModuleName([MarshalAs(UnmanagedType.LPStr)]StringBuilder lpszHcNum);
+		public static extern void GetFocusOffModuleName([MarshalAs(UnmanagedType.LPStr)]StringBuilder lpszModuleName);
 
 		[DllImport("CyberelAlienFXHK.dll", CharSet=CharSet.Auto)]
-		public static extern void GetFocusOnModuleName([MarshalAs(UnmanagedType.LPStr)]StringBuilder lpszHcNum);
+		public static extern void GetFocusOnModuleName([MarshalAs(UnmanagedType.LPStr)]StringBuilder lpszModuleName);
 	}
 }

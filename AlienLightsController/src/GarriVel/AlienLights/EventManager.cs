@@ -244,10 +244,10 @@ namespace GarriVel.AlienLights
             if (EventDetectionHandler != null)
             {
                 StringBuilder lostFocusModule = new StringBuilder(700);
-                StringBuilder ongotFocusModule = new StringBuilder(700);
+                StringBuilder gotFocusModule = new StringBuilder(700);
 
                 AlienLightsHK.GetFocusOffModuleName(lostFocusModule);
-                AlienLightsHK.GetFocusOnModuleName(ongotFocusModule);
+                AlienLightsHK.GetFocusOnModuleName(gotFocusModule);
 
                 if (lostFocusModule.Length > 0)
                 {
@@ -255,10 +255,10 @@ namespace GarriVel.AlienLights
                     EventDetectionHandler(EventType.Application, lostFocusModule.ToString(), false);
                 }
 
-                if (ongotFocusModule.Length > 0)
+                if (gotFocusModule.Length > 0)
                 {
-                    LogManager.Log(LogLevel.Info, "Event Focus", string.Format("{0} {1} {2}", "Focus On", ongotFocusModule, DateTime.Now.ToString()));
-                    EventDetectionHandler(EventType.Application, ongotFocusModule.ToString(), true);
+                    LogManager.Log(LogLevel.Info, "Event Focus", string.Format("{0} {1} {2}", "Focus On", gotFocusModule, DateTime.Now.ToString()));
+                    EventDetectionHandler(EventType.Application, gotFocusModule.ToString(), true);
                 }
             }
         }

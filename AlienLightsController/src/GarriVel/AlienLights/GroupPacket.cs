@@ -83,8 +83,6 @@ namespace GarriVel.AlienLights
                 throw new GroupPacketException(message);
             }
 
-            ArrayList keyMap = new ArrayList();
-
             foreach (Led led in ledsGroup.Leds)
             {
                 // RegisterId counts from 1, so LED n sets bit n-1. RegisterIds 1 and 10 give
@@ -127,7 +125,7 @@ namespace GarriVel.AlienLights
             byte[] InfoCommand = new byte[REPORT_LENGTH];
 
             InfoCommand[0] = 0x00;
-            InfoCommand[1] = 0x04;
+            InfoCommand[1] = (byte)ActionEnum.Loop;
 
             return InfoCommand;
         }

@@ -283,8 +283,7 @@ namespace GarriVel.AlienLights
                         }
                     }
 
-                    bool setEffectVisualization = SendCurrentVisualization();
-                    if (!setEffectVisualization)
+                    if (!SendCurrentVisualization())
                     {
                         SetDisableStatus();
                         updatingEffects = false;
@@ -408,9 +407,8 @@ namespace GarriVel.AlienLights
                     ledsGroup.SetActions(actionRow, zoneRow.Loop);
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                string message = exc.Message;
                 return false;
             }
 
@@ -505,7 +503,7 @@ namespace GarriVel.AlienLights
                 return false;
             }
 
-            uint location = 0;
+            uint location = EE_FIRMWARE_START_LOC;
             do
             {
                 package = container.GetNextPackage();
@@ -822,13 +820,11 @@ namespace GarriVel.AlienLights
                 return false;
             }
 
-            byte[] cmd;
             bool bWriteResult;
             // Each command is logged by its first 9 bytes, so every command here must be at least
             // 9 bytes long.
-            foreach (byte[] element in packet.GroupActionsInfoCommands)
+            foreach (byte[] cmd in packet.GroupActionsInfoCommands)
             {
-                cmd = (byte[])element;
                 bWriteResult = LedControl.SendCommand(cmd);
                 LogManager.Log(LogLevel.Info, " Command ", string.Format("{0:x2} {1:x2} {2:x2} {3:x2} {4:x2} {5:x2} {6:x2} {7:x2} {8:x2}", cmd[0], cmd[1], cmd[2], cmd[3], cmd[4], cmd[5], cmd[6], cmd[7], cmd[8]));
                 if (!bWriteResult)
@@ -863,11 +859,11 @@ namespace GarriVel.AlienLights
         /// </summary>
         private bool SendStartCommand()
         {
-            USBaccess ma = new USBaccess();
+            USBaccess usbAccess = new USBaccess();
 
             LogManager.Log(LogLevel.Info, "Sending Start Command ", DateTime.Now.ToString());
             bool b = LedControl.SendStart();
-            ma.PollInput();
+            usbAccess.PollInput();
             return b;
         }
 
@@ -1009,8 +1005,7 @@ namespace GarriVel.AlienLights
 
                         if (controllerState == ControllerState.VisualizationChanged)
                         {
-                            bool b = SendCurrentVisualization();
-                            if (b)
+                            if (SendCurrentVisualization())
                                 controllerState = ControllerState.SleepMode;
                         }
                         else if (controllerState == ControllerState.SaveInTargetDefaultVis)

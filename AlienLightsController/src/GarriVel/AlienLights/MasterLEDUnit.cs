@@ -65,10 +65,10 @@ namespace GarriVel.AlienLights
             }
             // A handle of -1 counts as not open as well as zero; a failed open is stored back as
             // zero, so Dispose and later calls only need to test for zero.
-            if (m_hDeviceHandle == IntPtr.Zero || ((IntPtr)m_hDeviceHandle).ToInt32() == -1)
+            if (m_hDeviceHandle == IntPtr.Zero || m_hDeviceHandle.ToInt32() == -1)
             {
                 m_hDeviceHandle = RemoteServer.USBDevice.OpenDevice(USBDevicePath);
-                if (((IntPtr)m_hDeviceHandle).ToInt32() == -1)
+                if (m_hDeviceHandle.ToInt32() == -1)
                     m_hDeviceHandle = IntPtr.Zero;
             }
             return (m_hDeviceHandle != IntPtr.Zero);

@@ -57,9 +57,6 @@ namespace GarriVel.AlienLights
             m_ThemeManager = new ThemeManager();
             m_VisualizationList = new VisualizationList();
 
-            VisualizationItem defaultVisualization = m_ThemeManager.GetDefaultVisualization();
-
-
             m_EventManager = eventManager;
             m_EventManager.RefreshConfigurationHandler += new EventHandler(RefreshActiveConfiguration);
             m_EventManager.EventDetectionHandler += new EventManager.EventDetection(RefreshVisualization);
