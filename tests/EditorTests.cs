@@ -18,7 +18,7 @@ using EditorAction = Editor::GarriVel.AlienLights.Action;
 namespace AlienLights.Tests
 {
     /// <summary>
-    /// The Editor (003): its theme jobs through MainForm, its menu and ThemeManager, with the
+    /// The Editor: its theme jobs through MainForm, its menu and ThemeManager, with the
     /// dialogs they show answered as a user would (Ok / Yes, or Cancel / No).
     /// </summary>
     public class EditorTests : EditorWindowTests
