@@ -47,13 +47,13 @@ namespace GarriVel.AlienLights
 			for(int i=0; i< LedsQty; i++)
 			{
 				// LED keys are two digits from 01, so LED 1 loads Led01.png under key "01".
-				string popu			= string.Format("{0:00}", i + 1);
-				string name			= string.Format("Led{0}.png", popu);
+				string ledKey			= string.Format("{0:00}", i + 1);
+				string name			= string.Format("Led{0}.png", ledKey);
 				Bitmap bm			= (Bitmap)mngr.GetObject(name);
 
 				// Missing LED images are skipped; drawing that LED later returns false.
 				if(bm != null)
-					_LedImageList.Add(popu, bm);
+					_LedImageList.Add(ledKey, bm);
 			}
 		}
 		#endregion
@@ -76,8 +76,8 @@ namespace GarriVel.AlienLights
 
 			// Name must be numeric; "3" and "03" both map to key "03", and non-numeric text throws
 			// a FormatException.
-			string popu= string.Format("{0:00}", Convert.ToInt32(Name));
-			Bitmap bm = (Bitmap)_LedImageList[popu];
+			string ledKey= string.Format("{0:00}", Convert.ToInt32(Name));
+			Bitmap bm = (Bitmap)_LedImageList[ledKey];
 			bool bResult = bm != null;
 
 			if(bResult)

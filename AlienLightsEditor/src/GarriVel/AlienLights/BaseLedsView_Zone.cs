@@ -105,8 +105,8 @@ namespace GarriVel.AlienLights
         {
             // Data is "X,Y,Alignment", e.g. "120,45,C"; any alignment other than C or R falls back
             // to Left.
-            string[] data2 = data.Split(new char[] { ',' });
-            if (data2.Length != 3)                // All rows should contain 2 commas to separate X,Y and Alignment values
+            string[] values = data.Split(new char[] { ',' });
+            if (values.Length != 3)                // All rows should contain 2 commas to separate X,Y and Alignment values
             { 
                 return;
             }
@@ -115,11 +115,11 @@ namespace GarriVel.AlienLights
             {
                 // A non-numeric X or Y throws here and is reported with the key, and that hotspot
                 // is not added.
-                int x = Convert.ToInt32(data2[0]);
-                int y = Convert.ToInt32(data2[1]);
+                int x = Convert.ToInt32(values[0]);
+                int y = Convert.ToInt32(values[1]);
 
                 HotSpotAlignment ha = HotSpotAlignment.Left;
-                if (data2[2].ToUpper() == "C") ha = HotSpotAlignment.Center; else { if (data2[2].ToUpper() == "R") ha = HotSpotAlignment.Right; }
+                if (values[2].ToUpper() == "C") ha = HotSpotAlignment.Center; else { if (values[2].ToUpper() == "R") ha = HotSpotAlignment.Right; }
 
                 HotSpot hs = null;
 

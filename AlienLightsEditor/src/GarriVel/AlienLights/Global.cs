@@ -161,8 +161,8 @@ namespace GarriVel.AlienLights
             if (frameList.Count > 1)
             {
 
-                int result = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Black).ToArgb();
-                firstColor = result;
+                int black = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Black).ToArgb();
+                firstColor = black;
 
                 while (frameIndex > 0)
                 {
@@ -171,13 +171,13 @@ namespace GarriVel.AlienLights
                     // Example: frames [red, black, black] with frameIndex 3 gives cellsCount 2 and
                     // firstColor red.
                     Frame frame = (Frame)frameList[--frameIndex];
-                    if (frame.Color == result)
+                    if (frame.Color == black)
                         cellsCount += 1;
                     else
                     {
                         firstColor = frame.Color;
                         break;
-                    };
+                    }
                         
                 }
             }
@@ -272,7 +272,7 @@ namespace GarriVel.AlienLights
             catch (Exception ex)
             {
                 MsgBox.Show(ex.Message);
-                return false; ;
+                return false;
             }
         }
 

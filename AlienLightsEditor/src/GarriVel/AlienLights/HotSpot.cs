@@ -25,7 +25,7 @@ namespace GarriVel.AlienLights
 		protected static readonly Size MinimumSize = new Size(24, 16);
 
 		protected Point _Location;
-		protected string _Text1;
+		protected string _Caption;
 		protected string _Key;
 		protected HotSpotAlignment _Alignment;
 		protected Font _Font;
@@ -36,7 +36,7 @@ namespace GarriVel.AlienLights
 		public HotSpot(Point location, string caption, string key, HotSpotAlignment alignment, Font font, Color activeColor, Color inactiveColor)
 		{
 			_Location = location;
-			_Text1 = caption;
+			_Caption = caption;
 			_Key = key;
 			_Alignment = alignment;
 			_Font = font;
@@ -47,10 +47,10 @@ namespace GarriVel.AlienLights
 		/// <summary>
 		/// The caption: the name of the zone the hot spot stands for.
 		/// </summary>
-		public string Text1
+		public string Caption
 		{
-			get { return _Text1; }
-			set { _Text1 = value; }
+			get { return _Caption; }
+			set { _Caption = value; }
 		}
 
 		public string Key
@@ -71,7 +71,7 @@ namespace GarriVel.AlienLights
 		{
 			get
 			{
-				Size size = TextRenderer.MeasureText(_Text1, _Font);
+				Size size = TextRenderer.MeasureText(_Caption, _Font);
 				size = new Size(System.Math.Max(size.Width, MinimumSize.Width), System.Math.Max(size.Height, MinimumSize.Height));
 				int x = _Location.X;
 				if (_Alignment == HotSpotAlignment.Center)
@@ -97,7 +97,7 @@ namespace GarriVel.AlienLights
 			else if (_Alignment == HotSpotAlignment.Right)
 				format.Alignment = StringAlignment.Far;
 			using (Brush brush = new SolidBrush(_Active ? _ActiveColor : _InactiveColor))
-				g.DrawString(_Text1, _Font, brush, bounds, format);
+				g.DrawString(_Caption, _Font, brush, bounds, format);
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace GarriVel.AlienLights
 		/// <summary>
 		/// The LED name.
 		/// </summary>
-		public string Text2
+		public string LedName
 		{
 			get { return _Key; }
 		}

@@ -51,12 +51,12 @@ namespace GarriVel.AlienLights
 		public void SetActiveHotSpots(string text)
 		{
 			foreach (HotSpot hotSpot in _HotSpots)
-				hotSpot.Active = text != "" && hotSpot.Text1 == text;
+				hotSpot.Active = text != "" && hotSpot.Caption == text;
 		}
 
 		public void SetHotSpotText(string key, string text)
 		{
-			this[key].Text1 = text;
+			this[key].Caption = text;
 		}
 
 		/// <summary>

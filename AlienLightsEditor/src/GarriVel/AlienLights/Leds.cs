@@ -49,7 +49,7 @@ namespace GarriVel.AlienLights
 		/// Returns the index of the first Led with this name, or -1; with no match i ends equal to
 		/// Count, which fails the check below.
 		/// </summary>
-		public int Contains(string ledName)
+		public int IndexOf(string ledName)
 		{
 			int index = -1;
 			int i=0;
@@ -61,7 +61,7 @@ namespace GarriVel.AlienLights
 			if (i<=ledList.Count-1) index=i;
 			return index;
 		}
-		public int Contains(Led led)
+		public int IndexOf(Led led)
 		{
 			int index = -1;
 			if (ledList.Contains(led))

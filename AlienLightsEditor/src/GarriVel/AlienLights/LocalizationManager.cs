@@ -27,8 +27,7 @@ namespace GarriVel.AlienLights
 			if(!File.Exists(m_resourceFileName))
 				return;
 
-			Assembly a		= Assembly.LoadFrom(m_resourceFileName);
-			m_resourceMgr	= new ResourceManager(m_resourceName, a);
+			m_resourceMgr	= new ResourceManager(m_resourceName, Assembly.LoadFrom(m_resourceFileName));
 		}
 		#endregion
 

@@ -120,7 +120,6 @@ namespace GarriVel.AlienLights {
         /// <param name="_action">action to remove</param>
         /// <returns>Always returns false</returns>
         public bool RemoveAction(Action _action) {
-            bool ret = false;
             if (_action == null)
                 return false;
             // Remove is skipped when there are no actions; the result is false on every path, a
@@ -128,7 +127,7 @@ namespace GarriVel.AlienLights {
             if (actions.Count > 0) {
                 actions.Remove(_action);
             }
-            return ret;
+            return false;
         }
 
         /// <summary>
@@ -163,12 +162,9 @@ namespace GarriVel.AlienLights {
             else {
                 // For a position past the end, two calls are made. With 3 frames and frameIndex 6,
                 // the first gets (4, 6, black) and the second gets (6, 7, frameColor).
-                int i = frameIndex;
-                frames.AddToStructure(frames.Count + 1, i, Color.FromKnownColor(KnownColor.Black).ToArgb());
+                frames.AddToStructure(frames.Count + 1, frameIndex, Color.FromKnownColor(KnownColor.Black).ToArgb());
 
-                i = frameIndex;
-                int j = i + 1;
-                frames.AddToStructure(i, j, frameColor);
+                frames.AddToStructure(frameIndex, frameIndex + 1, frameColor);
             }
         }
 
@@ -227,8 +223,8 @@ namespace GarriVel.AlienLights {
         /// <param name="LedName">the led name to look for</param>
         /// <returns>whether found</returns>
         public bool IsLedContained(string LedName) {
-            // Contains gives back a position, with -1 meaning the name was not found.
-            return LedList.Contains(LedName) != -1;
+            // IndexOf gives back a position, with -1 meaning the name was not found.
+            return LedList.IndexOf(LedName) != -1;
         }
     }
 }

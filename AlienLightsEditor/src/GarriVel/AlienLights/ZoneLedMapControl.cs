@@ -130,11 +130,11 @@ namespace GarriVel.AlienLights
                 if(ApplicationSettings.Mode == WorkingMode.Advanced)
                 {
                     // In Advanced mode the hot spot list holds LED hot spots, and the click
-                    // reports Text2. Basic mode reports Text1 as a zone.
+                    // reports LedName. Basic mode reports Caption as a zone.
                     HotSpotLed hotSpot = (HotSpotLed)_CurrentHotSpot;
                     if(this.HotSpotClick!=null)
                     {
-                        HotSpotClickEventArgs e = new HotSpotClickEventArgs(HotSpot.HotSpotType.Led, hotSpot.Text2);
+                        HotSpotClickEventArgs e = new HotSpotClickEventArgs(HotSpot.HotSpotType.Led, hotSpot.LedName);
                         this.HotSpotClick(e);
                     }
                 }
@@ -142,7 +142,7 @@ namespace GarriVel.AlienLights
                 {
                     if (this.HotSpotClick != null)
                     {
-                        HotSpotClickEventArgs e = new HotSpotClickEventArgs(HotSpot.HotSpotType.Zone, _CurrentHotSpot.Text1);
+                        HotSpotClickEventArgs e = new HotSpotClickEventArgs(HotSpot.HotSpotType.Zone, _CurrentHotSpot.Caption);
                         this.HotSpotClick(e);
                     }
                 }
@@ -163,7 +163,7 @@ namespace GarriVel.AlienLights
             if(_CurrentHotSpot!=null)
             {
                 this.Cursor = System.Windows.Forms.Cursors.Hand;
-                this.OnMouseOverLed(_CurrentHotSpot.Text1);
+                this.OnMouseOverLed(_CurrentHotSpot.Caption);
             }
             else
             {
