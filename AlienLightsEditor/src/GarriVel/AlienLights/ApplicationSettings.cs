@@ -186,8 +186,7 @@ namespace GarriVel.AlienLights
             catch (Exception ex)
             {
                 string setValueError = LocalizationManager.GetString("SettingValueError", "There was an error setting the value.");
-                string strerr = setValueError + Environment.NewLine + ex.Message;
-                MsgBox.Show(strerr);
+                MsgBox.Show(setValueError + Environment.NewLine + ex.Message);
             }
         }
 
@@ -251,8 +250,7 @@ namespace GarriVel.AlienLights
             catch (Exception ex)
             {
                 string setValueError = LocalizationManager.GetString("SettingValueError", "There was an error setting the value.");
-                string strerr = setValueError + Environment.NewLine + ex.Message;
-                MsgBox.Show(strerr);
+                MsgBox.Show(setValueError + Environment.NewLine + ex.Message);
             }
         }
 
@@ -295,10 +293,10 @@ namespace GarriVel.AlienLights
         {
             // The registry result is overwritten below, so the value returned reflects only the
             // controller's SendModel call.
-            bool error = false;
+            bool succeeded = false;
             try
             {
-                error = RegistryUpdateModel(modelName);
+                succeeded = RegistryUpdateModel(modelName);
             }
             catch
             {
@@ -310,9 +308,9 @@ namespace GarriVel.AlienLights
             _Path = Application.StartupPath + @"\" + _Model;
 
             LEDcontrol ledController = new LEDcontrol();
-            error = ledController.SendModel(modelName);
+            succeeded = ledController.SendModel(modelName);
 
-            return error;
+            return succeeded;
         }
 
         /// <summary>
@@ -402,8 +400,7 @@ namespace GarriVel.AlienLights
             catch (Exception ex)
             {
                 string setValueError = LocalizationManager.GetString("SettingValueError", "There was an error setting the value.");
-                string strerr = setValueError + Environment.NewLine + ex.Message;
-                MsgBox.Show(strerr);
+                MsgBox.Show(setValueError + Environment.NewLine + ex.Message);
             }
         }
 

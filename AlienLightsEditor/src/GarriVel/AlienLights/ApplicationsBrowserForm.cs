@@ -46,16 +46,16 @@ namespace GarriVel.AlienLights
 			{
 				//Retrieve the selected node
 				TreeNode selNode=Applications_treeView.SelectedNode;
-				string _result=string.Empty;
+				string result=string.Empty;
 				//Node text for shortcuts, file name otherwise
 				if(selNode!= null)
-					_result = (selNode.Tag != null)?Applications_treeView.SelectedNode.Text :System.IO.Path.GetFileNameWithoutExtension(_FileName);
+					result = (selNode.Tag != null)?Applications_treeView.SelectedNode.Text :System.IO.Path.GetFileNameWithoutExtension(_FileName);
 				else
 					// Mono forgets the selected node once the closed dialog's handle is destroyed,
 					// so the shortcut's name is also kept when it is selected.
-					_result = (_ApplicationName != string.Empty) ? _ApplicationName : System.IO.Path.GetFileNameWithoutExtension(_FileName);
+					result = (_ApplicationName != string.Empty) ? _ApplicationName : System.IO.Path.GetFileNameWithoutExtension(_FileName);
 
-				return _result;
+				return result;
 			}
 		}
 		#endregion
@@ -168,7 +168,7 @@ namespace GarriVel.AlienLights
 			this.Browse_imageButtonControl.PressedImage = ((System.Drawing.Image)(resources.GetObject("Browse_imageButtonControl.PressedImage")));
 			this.Browse_imageButtonControl.Size = new System.Drawing.Size(93, 37);
 			this.Browse_imageButtonControl.TabIndex = 5;
-			this.Browse_imageButtonControl.Click += new System.EventHandler(this.Browse_uiButton_Click);
+			this.Browse_imageButtonControl.Click += new System.EventHandler(this.Browse_imageButtonControl_Click);
 			// 
 			// ApplicationsBrowserForm
 			// 
@@ -484,7 +484,7 @@ namespace GarriVel.AlienLights
 		/// <summary>
 		/// Event handler for browse button
 		/// </summary>
-		private void Browse_uiButton_Click(object sender, EventArgs e) 
+		private void Browse_imageButtonControl_Click(object sender, EventArgs e) 
 		{
 			//Add application
 			if (AddApplication()) AcceptButtonClick();

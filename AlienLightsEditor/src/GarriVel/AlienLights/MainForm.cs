@@ -94,11 +94,11 @@ namespace GarriVel.AlienLights
         /// <summary>
         /// The visualization type value indicating an application visualization.
         /// </summary>
-        private const int TYPE_APPLICATION = 3;
+        private const int TYPE_APPLICATION = (int)Visualizations.VisualizationType.Application;
         /// <summary>
         /// The index value indication the node is the "Applications" node in relation to other tree nodes.
         /// </summary>
-        private const int NODE_APPLICATION = 2;
+        private const int NODE_APPLICATION = (int)BranchType.Applications;
 
         /// <summary>
         /// The array that holds the structure of the nodes of the tree.
@@ -841,10 +841,10 @@ namespace GarriVel.AlienLights
 
             if (e.Type == HotSpot.HotSpotType.Led)
             {
-                string ledName = "";
-                // ledName receives the zone that currently holds the LED. It must be read before
-                // the LED is deleted from all zones.
-                themeManager.CurrentVisualization.GetLedZoneInformation(e.Name, out ledName);
+                string ledZoneName = "";
+                // ledZoneName receives the zone that currently holds the LED. It must be read
+                // before the LED is deleted from all zones.
+                themeManager.CurrentVisualization.GetLedZoneInformation(e.Name, out ledZoneName);
 
                 themeManager.DeleteLedFromAllZones(themeManager.CurrentVisualization.Name, e.Name);
 
@@ -852,7 +852,7 @@ namespace GarriVel.AlienLights
                 // from every zone. It is then re-added to the active zone only if it was not
                 // already there. So clicking an LED in another zone moves it into the active zone,
                 // and clicking one that is already in the active zone leaves it in no zone.
-                if (zonesActionsControl.ActiveZone != ledName)
+                if (zonesActionsControl.ActiveZone != ledZoneName)
                     themeManager.AddLedToZoneInCurrentVisualization(zonesActionsControl.ActiveZone, e.Name);
 
                 zoneLedMapControl.ActiveZoneChanged(zonesActionsControl.ActiveZone);
@@ -936,8 +936,6 @@ namespace GarriVel.AlienLights
 
        private void Init_ModeTab()
         {
-            Color tabBackColor = Color.FromArgb(85, 85, 85);
-            
             Mode_uiTab.SelectedTab = Advanced_uiTabPage;
         }   
 
@@ -1698,7 +1696,7 @@ namespace GarriVel.AlienLights
             {
                 // The model is read before Clear, while the closing theme's values are still
                 // present.
-                string prevMode = themeManager.ThemeModel;
+                string prevModel = themeManager.ThemeModel;
 
                 // Close the current theme
                 themeManager.Clear();
@@ -1707,7 +1705,7 @@ namespace GarriVel.AlienLights
 
                 // A theme from a different model changes the LED map, so it is redrawn before
                 // being cleared.
-                if (prevMode != ApplicationSettings.Model)
+                if (prevModel != ApplicationSettings.Model)
                     zoneLedMapControl.RefreshData();
 
                 zoneLedMapControl.Clear();

@@ -599,12 +599,12 @@ namespace GarriVel.AlienLights
 		/// Sets which commands can be used for the current editor state; call it whenever that
 		/// state changes.
 		/// </summary>
-		public void EnableCommands(bool hasVisualization, bool isEditable, bool isThemeEditable, bool isApplyActive)
+		public void EnableCommands(bool hasVisualization, bool isEditable, bool canCreateTheme, bool isApplyActive)
 		{
 			// Save and Save As share one rule: there must be a visualization and it must be
 			// editable.
 			this.SaveTheme_Command.Enabled	 = this.SaveThemeAs_Command.Enabled = (hasVisualization && isEditable);
-			this.NewTheme_Command.Enabled	 = isThemeEditable;
+			this.NewTheme_Command.Enabled	 = canCreateTheme;
 			this.CloseTheme_Command.Enabled  = hasVisualization;
 
 			// While a visualization is open, the mode choices and their separator are hidden,

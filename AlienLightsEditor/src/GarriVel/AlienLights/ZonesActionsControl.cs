@@ -50,7 +50,7 @@ namespace GarriVel.AlienLights
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.PictureBox pictureBoxLateralbar;
 		private int _MaxNumberAction = 0;
-		private int _rate = 1;
+		private int _AppliedActionRows = 1;
 		private System.Drawing.Point Initpoint;
 		private ThemeManager _ThemeManager;
 		private ZoneActions _CurrentZoneActions;
@@ -362,7 +362,7 @@ namespace GarriVel.AlienLights
 
 		private void Clear()
 		{
-			_rate = 1;
+			_AppliedActionRows = 1;
 			_ZonesList.Clear();
 			Zones_panel.Controls.Clear();
 			Actions_panel.Controls.Clear();
@@ -394,17 +394,17 @@ namespace GarriVel.AlienLights
 			// Rows are counted as groups of 3 actions, rounded up. For example, 7 actions give
 			// Ceiling(7/3.0) = 3 rows. With 3 or fewer actions the result is 0 or 1, and the
 			// default spacing is kept.
-			int _MaxNumberActionRow = Convert.ToInt32(Math.Ceiling(((double)_MaxNumberAction/3.0)));
-			// _rate remembers the row count already applied to every zone, so an unchanged maximum
-			// does no work. Clear resets it to 1, which forces a fresh pass after a reload.
-			if (_MaxNumberActionRow <= 1 || _rate == _MaxNumberActionRow) return;
+			int maxActionRows = Convert.ToInt32(Math.Ceiling(_MaxNumberAction/3.0));
+			// _AppliedActionRows remembers the row count already applied to every zone, so an unchanged
+			// maximum does no work. Clear resets it to 1, which forces a fresh pass after a reload.
+			if (maxActionRows <= 1 || _AppliedActionRows == maxActionRows) return;
 			ZoneActions za;
 			foreach(object o in _ZonesList)
 			{
 				za = (ZoneActions) o;
-				za.AdjustActionsSpace(_MaxNumberActionRow);
+				za.AdjustActionsSpace(maxActionRows);
 			}
-			_rate = _MaxNumberActionRow;
+			_AppliedActionRows = maxActionRows;
 		}
 
 		private void LoadZoneActions(Zone zone)
@@ -512,10 +512,10 @@ namespace GarriVel.AlienLights
 			UpdateCommands();
 			// This looks up the zone by display name. The entry in _ZonesList and the theme's zone
 			// must therefore keep identical names, which is why EditZone renames both.
-			Zone znz = _ThemeManager.CurrentVisualization.ZoneList[_CurrentZoneActions.ZoneName];
-			if (znz != null)
+			Zone zone = _ThemeManager.CurrentVisualization.ZoneList[_CurrentZoneActions.ZoneName];
+			if (zone != null)
 			{
-				znz.Loop = arg.Loop;
+				zone.Loop = arg.Loop;
 			}
 			else
 			{
@@ -588,8 +588,8 @@ namespace GarriVel.AlienLights
 					// the action is stored.
 					if(action.Type == Action.ActionType.Pulse || action.Type == Action.ActionType.SetColor) 
 						action.Color2 = Color.Black.ToArgb();
-					Action nwaction = _ThemeManager.CurrentVisualization.AddNewAction(_CurrentZoneActions.ZoneName, action.Type, Color.FromArgb(action.Color1), Color.FromArgb(action.Color2), action.Motion);
-					ImageButtonAction ibAction = _CurrentZoneActions.AddAction(nwaction);
+					Action newAction = _ThemeManager.CurrentVisualization.AddNewAction(_CurrentZoneActions.ZoneName, action.Type, Color.FromArgb(action.Color1), Color.FromArgb(action.Color2), action.Motion);
+					ImageButtonAction ibAction = _CurrentZoneActions.AddAction(newAction);
 					ibAction.Selected = true;
 					_ActionsCount++;
 					RemoveAction_imageButtonControl.Enabled = true;
@@ -666,11 +666,11 @@ namespace GarriVel.AlienLights
 					// This is true only when the removed zone was the single zone. No siblings are
 					// then left to relocate, so the relocation pass is skipped and only the
 					// command buttons are refreshed.
-					bool isFirst = zoneIndex == 0 && (_ZonesList.Count == zoneIndex + 1);
+					bool wasOnlyZone = zoneIndex == 0 && (_ZonesList.Count == zoneIndex + 1);
 					_CurrentZoneActions.Clear();
 					_ZonesList.Remove(_CurrentZoneActions);
 					Initpoint = new Point(XInitPoint, YInitPoint);
-					if (!isFirst)
+					if (!wasOnlyZone)
 					{
 						RelocateZoneActions();
 						if(_ZonesList.Count < ZONES_MAXIMUM)
