@@ -31,7 +31,7 @@ namespace GarriVel.AlienLights
       [Category("Appearance"),
        Description("Get or set the image to be shown when the button is on normal state."),
        DefaultValue(null),
-       Editor("System.Windows.Forms.ImageEditorIndex, System.Design",typeof(System.Drawing.Design.UITypeEditor))]
+       Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a",typeof(System.Drawing.Design.UITypeEditor))]
       public Image NormalImage
       {
          get {return _NormalImg;}
@@ -57,7 +57,7 @@ namespace GarriVel.AlienLights
       [Category("Appearance"),
        Description("Get or set the image to be shown when the button is selected."),
        DefaultValue(null),
-       Editor("System.Windows.Forms.ImageEditorIndex, System.Design",typeof(System.Drawing.Design.UITypeEditor))]
+       Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a",typeof(System.Drawing.Design.UITypeEditor))]
       public Image SelectedImage
       {
          get {return _SelectedImg;}
@@ -67,7 +67,7 @@ namespace GarriVel.AlienLights
       [Category("Appearance"),
       Description("Get or set the image to be shown when the button is pressed."),
       DefaultValue(null),
-      Editor("System.Windows.Forms.ImageEditorIndex, System.Design",typeof(System.Drawing.Design.UITypeEditor))]
+      Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a",typeof(System.Drawing.Design.UITypeEditor))]
       public Image PressedImage
       {
          get {return _PressedImg;}
@@ -77,7 +77,7 @@ namespace GarriVel.AlienLights
       [Category("Appearance"),
        Description("Get or set the image to be shown when the button is on hover state."),
        DefaultValue(null),
-       Editor("System.Windows.Forms.ImageEditorIndex, System.Design",typeof(System.Drawing.Design.UITypeEditor))]
+       Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a",typeof(System.Drawing.Design.UITypeEditor))]
       public Image HoverImage
       {
          get {return _HoverImg;}
@@ -87,7 +87,7 @@ namespace GarriVel.AlienLights
       [Category("Appearance"),
        Description("Get or set the image to be shown when the button is disabled."),
        DefaultValue(null),
-       Editor("System.Windows.Forms.ImageEditorIndex, System.Design",typeof(System.Drawing.Design.UITypeEditor))]
+       Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a",typeof(System.Drawing.Design.UITypeEditor))]
       public Image DisabledImage
       {
          get {return _DisabledImg;}
@@ -444,7 +444,7 @@ namespace GarriVel.AlienLights
          }
          imageList.ImageSize = imgSize; 
          imageList.ColorDepth = ColorDepth.Depth32Bit;
-         imageList.Images.Add((Image)bmpClone);
+         imageList.Images.Add(bmpClone);
 
          return imageList;
       }

@@ -15,7 +15,7 @@ namespace GarriVel.AlienLights
 		[Description("Get or set the image to be shown when the checkbox is unselected.")]
 		[DefaultValue(null)]
 		[Category("Appearance")]
-		[Editor("System.Windows.Forms.ImageEditorIndex, System.Design", typeof(UITypeEditor))]
+		[Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", typeof(UITypeEditor))]
 		public System.Drawing.Image NormalImage
 		{
 			get
@@ -39,7 +39,7 @@ namespace GarriVel.AlienLights
 		[Description("Get or set the image to be shown when the checkbox is selected.")]
 		[DefaultValue(null)]
 		[Category("Appearance")]
-		[Editor("System.Windows.Forms.ImageEditorIndex, System.Design", typeof(UITypeEditor))]
+		[Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", typeof(UITypeEditor))]
 		public Image CheckedImage
 		{
 			get

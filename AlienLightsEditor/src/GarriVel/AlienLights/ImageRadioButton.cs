@@ -13,7 +13,7 @@ namespace GarriVel.AlienLights
         protected Image _NormalImage;
         private Image _CheckedImage;
 
-        [Category("Appearance"), Description("Get or set the image to be shown when the button is on normal state."), DefaultValue(null), Editor("System.Windows.Forms.ImageEditorIndex, System.Design", typeof(System.Drawing.Design.UITypeEditor))]
+        [Category("Appearance"), Description("Get or set the image to be shown when the button is on normal state."), DefaultValue(null), Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", typeof(System.Drawing.Design.UITypeEditor))]
         public Image NormalImage
         {
             get { return _NormalImage; }
@@ -31,7 +31,7 @@ namespace GarriVel.AlienLights
             }
         }
 
-        [Category("Appearance"), Description("Get or set the image to be shown when the button is pressed."), DefaultValue(null), Editor("System.Windows.Forms.ImageEditorIndex, System.Design", typeof(System.Drawing.Design.UITypeEditor))]
+        [Category("Appearance"), Description("Get or set the image to be shown when the button is pressed."), DefaultValue(null), Editor("System.Drawing.Design.ImageEditor, System.Drawing.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", typeof(System.Drawing.Design.UITypeEditor))]
         public Image CheckedImage
         {
             get { return _CheckedImage; }
