@@ -157,7 +157,7 @@ namespace GarriVel.AlienLights
 			this.Name = "BaseForm";
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterScreen;
-			this.Resize += new System.EventHandler(this.BaseDialogForm_Resize);
+			this.Resize += new System.EventHandler(this.BaseForm_Resize);
 			this.Load += new System.EventHandler(this.BaseForm_Load);
 			this.TextChanged += new System.EventHandler(this.BaseForm_TextChanged);
 			this.CenterTopBar_panel.ResumeLayout(false);
@@ -166,7 +166,7 @@ namespace GarriVel.AlienLights
 		}
 		#endregion
 		#region Events Handling
-		private void BaseDialogForm_Resize(object sender, System.EventArgs e)
+		private void BaseForm_Resize(object sender, System.EventArgs e)
 		{
 			ResetTitleControls();
 		}
@@ -270,7 +270,7 @@ namespace GarriVel.AlienLights
 		{
 			GraphicsPath path = new GraphicsPath();
 			int XOffset = 0;
-			uint transparent = 0xFF000000;
+			uint opaqueAlpha = 0xFF000000;
 			int maxWidth = bitmap.Width;
 			int maxHeight = bitmap.Height;
 			for(int i=0; i<bitmap.Height;i++)
@@ -280,8 +280,8 @@ namespace GarriVel.AlienLights
 				{
 					// Masking to the alpha byte and comparing with 0xFF000000 keeps only pixels
 					// whose alpha is 255.
-					uint color = (uint)bitmap.GetPixel(j, i).ToArgb() & transparent;
-					if (color == transparent)
+					uint color = (uint)bitmap.GetPixel(j, i).ToArgb() & opaqueAlpha;
+					if (color == opaqueAlpha)
 					{
 						if (j < maxWidth) maxWidth = j;
 						if (i < maxHeight) maxHeight = i;
@@ -289,8 +289,8 @@ namespace GarriVel.AlienLights
 						int x;
 						for(x=j; x<bitmap.Width; x++)
 						{
-							color = (uint)bitmap.GetPixel(x, i).ToArgb() & transparent;
-							if (color != transparent) break;
+							color = (uint)bitmap.GetPixel(x, i).ToArgb() & opaqueAlpha;
+							if (color != opaqueAlpha) break;
 						}
 						path.AddRectangle(new Rectangle(location.X + XOffset, location.Y + i, x - XOffset, 1));
 						// Moves j to the first non-opaque pixel so the run is not scanned again.

@@ -246,12 +246,12 @@ namespace GarriVel.AlienLights
 					panel.TabStop = false;
 
 					_colorPanels[j, i] = panel;
-					this.ColorRack_panel.Controls.Add((Control)panel);
+					this.ColorRack_panel.Controls.Add(panel);
 
 					posY += 72;
 				}
 
-				posX += (decimal)7575/(decimal)100;
+				posX += 75.75m;
 			}
 
 			Selector_panel.Click += new System.EventHandler(this.Selector_panel_Click);
@@ -268,11 +268,11 @@ namespace GarriVel.AlienLights
 			Selector_panel.Visible = true;
 		}
 
-		private bool FindColor(Color color, out int posX, out int posY)
+		private bool FindColor(Color color, out int row, out int column)
 		{
 			bool found = false;
-			posX = -1;
-			posY = -1;
+			row = -1;
+			column = -1;
 
 			for(int i = 0; i < 12 && !found; i++)
 			{
@@ -283,8 +283,8 @@ namespace GarriVel.AlienLights
 						found = _colorPanels[j, i].ColorAssociated == color;
 						if(found)
 						{
-							posX = j;
-							posY = i;
+							row = j;
+							column = i;
 						}
 				}
 			}

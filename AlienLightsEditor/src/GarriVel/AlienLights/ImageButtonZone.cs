@@ -163,18 +163,18 @@ namespace GarriVel.AlienLights
          Font fnt = this.Font;
          // With a mask, the label is centered in the left 96 pixels. Without one, it is centered
          // across the whole button.
-         int imgZone = TextZoneWidth;
-         if (_MaskImage == null) imgZone = this.Width;
+         int textAreaWidth = TextZoneWidth;
+         if (_MaskImage == null) textAreaWidth = this.Width;
          // Names longer than 12 characters are cut to 12 and given "...". A 15-character name
          // therefore shows as 12 characters plus the dots.
          string text = (_Text.Length > 12 ? _Text.Substring(0, 12) + "..." : _Text);
          SizeF txtSize = e.Graphics.MeasureString(text, fnt);
          // If the text is wider than the zone, this comes out negative and the text starts left of
          // the button edge.
-         int imgPosX = (int)((imgZone  - txtSize.Width) / 2);
-         int imgPosY = (int)((this.Height - txtSize.Height) / 2);
+         int textX = (int)((textAreaWidth  - txtSize.Width) / 2);
+         int textY = (int)((this.Height - txtSize.Height) / 2);
          using (Brush textBrush = new SolidBrush(Color.Black))
-            e.Graphics.DrawString(text, fnt, textBrush, imgPosX, imgPosY);
+            e.Graphics.DrawString(text, fnt, textBrush, textX, textY);
       }
       /// <summary>
       /// Runs the base handling (focus, press, select and repaint) before announcing to all

@@ -209,16 +209,16 @@ namespace GarriVel.AlienLights
 		/// </summary>
 		public bool SendModel(String modelName)
 		{
-			bool[] isOk = {true};
+			bool isOk = true;
 			if(modelName==string.Empty)
 				return false;
 			if(!OpenDeviceIfNeeded())
 				return false;
 
-			isOk[0] = SendReset();
+			isOk = SendReset();
 
-			isOk[0] = SendModelPackages(modelName);
-			if (!isOk[0])
+			isOk = SendModelPackages(modelName);
+			if (!isOk)
 			{
 				SetError(-1,LocalizationManager.GetString("SendingModelError", "Error Sending Model."));
 				return false;
@@ -351,9 +351,7 @@ namespace GarriVel.AlienLights
 			if (iReminderSubMessage > 0)
 				iFullSubMessage++;
 
-			USBaccess u = new USBaccess();
-
-			decimal remainMessage = (decimal)iFullSubMessage;
+			decimal total = iFullSubMessage;
 			while (iFullSubMessage > 0)
 			{
 				retval = EEpromWriteStart(token, iaddr);
@@ -370,7 +368,7 @@ namespace GarriVel.AlienLights
 				iFullSubMessage--;
 				// Progress is reported as a fraction 0..1 of blocks done, e.g. 1/3, 2/3, 1.
 				if( SetPercentValue != null )
-					SetPercentValue( ( remainMessage - (decimal)iFullSubMessage ) / remainMessage);
+					SetPercentValue( ( total - iFullSubMessage ) / total);
 			}
 			return retval;
 		}
@@ -396,7 +394,7 @@ namespace GarriVel.AlienLights
 				if (iReminderSubMessage != 0)
 				iFullSubMessage++;
 
-			decimal remainMessage = (decimal)iFullSubMessage;
+			decimal total = iFullSubMessage;
 			while (iFullSubMessage > 0)
 			{
                 // The read request is sent twice in a row; the loop stops at the first send that
@@ -433,7 +431,7 @@ namespace GarriVel.AlienLights
 				iaddr += 8;
 				iFullSubMessage--;
 				if( SetPercentValue != null )
-					SetPercentValue( ( remainMessage - (decimal)iFullSubMessage ) / remainMessage );
+					SetPercentValue( ( total - iFullSubMessage ) / total );
 			}
 			return retval;
 		}
@@ -535,8 +533,6 @@ namespace GarriVel.AlienLights
 			response = new byte[8];
 			int i=0;
 			uint addr = EE_MODEL_NUMBER_LOC;
-			LEDcontrol device = new LEDcontrol();
-			USBaccess u = new USBaccess();
 
 			for (i=0; i< response.Length; i++)
 				response[i] = 0;
@@ -609,13 +605,11 @@ namespace GarriVel.AlienLights
 				return DEFAULT_MODEL;
 			}
 			retVal = string.Empty;
-			Encoding codification = Encoding.ASCII;
-
-			retVal = codification.GetString (response);
+			retVal = Encoding.ASCII.GetString (response);
             string[] VALUES = retVal.Split((char)0x00);
 			int index =0;
 			retVal = string.Empty;
-			while(index < VALUES.Length && VALUES[index].ToString()!=string.Empty)
+			while(index < VALUES.Length && VALUES[index]!=string.Empty)
 				retVal += VALUES[index++];
 
 			return GetModelName(retVal);
@@ -682,9 +676,7 @@ namespace GarriVel.AlienLights
 			}
 			if(auxName==string.Empty)
                 return null;
-            Encoding codification = Encoding.ASCII;
-            byte[] buf = codification.GetBytes(modelCode);
-            return buf;
+            return Encoding.ASCII.GetBytes(modelCode);
 		}
 		public void SetError(int nError, String sError)
 		{

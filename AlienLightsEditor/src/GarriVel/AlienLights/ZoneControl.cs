@@ -64,7 +64,7 @@ namespace GarriVel.AlienLights
                     this._columns = value;
                     // Width fits one separator plus, per column, a button and a 6-pixel gap; with
                     // 2 columns that is 6 + 2 * (148 + 6) = 314.
-                    this.Width = SEPARATOR + this._columns * (BUTTON_WIDTH + 6);
+                    this.Width = SEPARATOR + this._columns * (BUTTON_WIDTH + SEPARATOR);
                 }
             }
         }
@@ -274,11 +274,8 @@ namespace GarriVel.AlienLights
             
             // The new button goes in the next free slot: with 3 columns and 4 buttons already
             // placed it lands in row 1, column 1.
-            int rowCount = this._zoneButtonList.Count / this._columns;
-            int columnCount = (this._zoneButtonList.Count % this._columns);
-            
-            row = rowCount;
-            column = columnCount;
+            row = this._zoneButtonList.Count / this._columns;
+            column = (this._zoneButtonList.Count % this._columns);
 
             int x = separationH + column*(buttonZone.Width + separationH);
             int y = SEPARATOR + row*(buttonZone.Height + SEPARATOR);

@@ -285,8 +285,8 @@ namespace GarriVel.AlienLights
                 return;
             try
             {
-                Bitmap bitmap = new Bitmap((Image)_BaseLedsViewZone.BaseImage);
-                Graphics graphics = Graphics.FromImage((Image)bitmap);
+                Bitmap bitmap = new Bitmap(_BaseLedsViewZone.BaseImage);
+                Graphics graphics = Graphics.FromImage(bitmap);
 
                 _BaseLedsViewZone.DrawBaseImage(graphics);
 
@@ -295,17 +295,17 @@ namespace GarriVel.AlienLights
                     // LEDs are keyed by their 1-based number as at least two digits: i = 0 gives
                     // "01" and i = 11 gives "12". The theme manager and hot spots must use the
                     // same keys.
-                    string sFrom = String.Format("{0:00}", i + 1);
-                    string getZone = "";
+                    string ledNumber = String.Format("{0:00}", i + 1);
+                    string zoneName = "";
                     System.Drawing.Color color = Color.Empty;
                     System.Drawing.Color toColor = Color.Empty;
-                    _ThemeManager.GetLedInfoForActionFromCurrentVisualization(sFrom, out getZone, 0, out color, out toColor);
+                    _ThemeManager.GetLedInfoForActionFromCurrentVisualization(ledNumber, out zoneName, 0, out color, out toColor);
 
-                    _BaseLedsViewZone.DrawLedsImageWMaskApplied(graphics, sFrom, color);
+                    _BaseLedsViewZone.DrawLedsImageWMaskApplied(graphics, ledNumber, color);
 
                     // In Advanced mode each LED has its own hot spot, drawn along with that LED.
                     if (ApplicationSettings.Mode == WorkingMode.Advanced)
-                        _BaseLedsViewZone.DrawHotSpot(graphics, sFrom);
+                        _BaseLedsViewZone.DrawHotSpot(graphics, ledNumber);
                 }
 
                 // In Basic mode the hot spots are numbered separately from the LEDs, up to
@@ -314,8 +314,8 @@ namespace GarriVel.AlienLights
                 {
                     for (int i = 0; i < BaseLedsView.LedsQty; i++)
                     {
-                        string sFrom = String.Format("{0:00}", i + 1);
-                        _BaseLedsViewZone.DrawHotSpot(graphics, sFrom);
+                        string ledNumber = String.Format("{0:00}", i + 1);
+                        _BaseLedsViewZone.DrawHotSpot(graphics, ledNumber);
                     }
                 }
 
@@ -348,8 +348,8 @@ namespace GarriVel.AlienLights
 
             try
             {
-                Bitmap bitmap = new Bitmap((Image)_BaseLedsViewZone.BaseImage);
-                Graphics graphics = Graphics.FromImage((Image)bitmap);
+                Bitmap bitmap = new Bitmap(_BaseLedsViewZone.BaseImage);
+                Graphics graphics = Graphics.FromImage(bitmap);
 
                 _BaseLedsViewZone.DrawBaseImage(graphics);
 
@@ -450,10 +450,10 @@ namespace GarriVel.AlienLights
                 {
                     for (Int32 i = 0; i < BaseLedsView.LedsQty; i++)
                     {
-                        string sFrom = String.Format("{0:00}", i + 1);
-                        string getZone = "";
-                        _ThemeManager.CurrentVisualization.GetLedZoneInformation(sFrom, out getZone);
-                        _BaseLedsViewZone.SetZoneToHotSpot(sFrom, getZone);
+                        string ledNumber = String.Format("{0:00}", i + 1);
+                        string zoneName = "";
+                        _ThemeManager.CurrentVisualization.GetLedZoneInformation(ledNumber, out zoneName);
+                        _BaseLedsViewZone.SetZoneToHotSpot(ledNumber, zoneName);
                     }
                 }
                 else
@@ -543,14 +543,14 @@ namespace GarriVel.AlienLights
                 _WaitForPreviewEnd.Set();
                 return;
             }
-            ArrayList indexes = new ArrayList();
+            ArrayList finishedZones = new ArrayList();
             ZoneColorList zoneColorList = new ZoneColorList();
             foreach (CurrentActionZone currentActionZone in _CurrentActionZoneList)
             {
                 Action action = currentActionZone.CurrentAction;
                 if (action == null)
                 {
-                    indexes.Add(currentActionZone);
+                    finishedZones.Add(currentActionZone);
                     continue;
                 }
                 if (currentActionZone.ProcessNextTime)
@@ -568,15 +568,13 @@ namespace GarriVel.AlienLights
                         if (_ThemeManager.CurrentVisualization.ZoneList[currentActionZone.ZoneName].ActionList.Count == currentActionZone.Index + 1)
                         {
                             // Back to the first action
-                            indexes.Add(currentActionZone);
+                            finishedZones.Add(currentActionZone);
                         }
                         else
                         {
                             // get next action
                             currentActionZone.Index++;
-                            int newIndex = currentActionZone.Index;
-                            string zinf = currentActionZone.ZoneName;
-                            Action newCurrentAction = (Action)_ThemeManager.CurrentVisualization.ZoneList[zinf].ActionList[newIndex];
+                            Action newCurrentAction = (Action)_ThemeManager.CurrentVisualization.ZoneList[currentActionZone.ZoneName].ActionList[currentActionZone.Index];
                             currentActionZone.CurrentAction = newCurrentAction;
                         }
                     }
@@ -588,7 +586,7 @@ namespace GarriVel.AlienLights
             pictureBoxZoneLedsMap.Refresh();
             // Finished zones are removed only here, after the enumeration of
             // _CurrentActionZoneList above has completed.
-            foreach (CurrentActionZone currentActionZone in indexes)
+            foreach (CurrentActionZone currentActionZone in finishedZones)
             {
                 _CurrentActionZoneList.Remove(currentActionZone);
             }
